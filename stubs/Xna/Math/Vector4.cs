@@ -1,0 +1,14 @@
+// Stand-in for XNA Framework 3.1's Vector4, not the original.
+
+namespace Microsoft.Xna.Framework
+{
+    public struct Vector4
+    {
+        public float X;
+        public float Y;
+        public float Z;
+        public float W;
+
+        public Vector4(float x, float y, float z, float w) { X = x; Y = y; Z = z; W = w; }
+    }
+}
