@@ -26,6 +26,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public static Color LimeGreen { get { return new Color(50, 205, 50); } }
         public static Color Red { get { return new Color(255, 0, 0); } }
         public static Color White { get { return new Color(255, 255, 255); } }
+        public static Color Yellow { get { return new Color(255, 255, 0); } }
 
         // 0..1 clamped, scaled to 0..255 and rounded.
         static byte ToByte(float value)

@@ -1,0 +1,11 @@
+// Stand-in for XNA Framework 3.1's ContentLoadException, not the original.
+using System;
+
+namespace Microsoft.Xna.Framework.Content
+{
+    public class ContentLoadException : Exception
+    {
+        public ContentLoadException(string message) : base(message) { }
+        public ContentLoadException(string message, Exception innerException) : base(message, innerException) { }
+    }
+}
