@@ -17,7 +17,7 @@ namespace Snakes.PhysicObjects
             collision = new CollisionSkin(null);
             // A plane whose normal is +Z at distance d; no body is attached, so it only acts as
             // static collision.
-            collision.AddPrimitive(new Plane(new Vector3(0, 0, 1), d), new MaterialProperties(0.2f, 0.7f, 0.6f));
+            collision.AddPrimitive(new JigLibX.Geometry.Plane(new Vector3(0, 0, 1), d), new MaterialProperties(0.2f, 0.7f, 0.6f));
             
             // Registers with the current physics system, which must already exist when this is
             // built.
