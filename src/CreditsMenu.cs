@@ -47,21 +47,21 @@ namespace Snakes	{
 			spriteBatch.Begin ();
 
 			// Positions are scaled by textScale, so a y of 230 is drawn at 161.
-			drawLineWithBackground(spriteBatch, "Credits", new Vector2(30, yPos) * textScale, titleScale);
+			drawLineWithBackground(spriteBatch, "Credits", new Vector2(30, yPos) * textScale, titleScale, 1);
 
 
             yPos += 80.0f;
-			drawLineWithBackground(spriteBatch, "Game Development", new Vector2(50, yPos) * textScale, headerScale);
+			drawLineWithBackground(spriteBatch, "Game Development", new Vector2(50, yPos) * textScale, headerScale, 1);
 			yPos += 35;
-			drawLineWithBackground(spriteBatch, "Alex Sample", new Vector2(30, yPos) * textScale, titleScale);
+			drawLineWithBackground(spriteBatch, "Alex Sample", new Vector2(30, yPos) * textScale, titleScale, 1);
 
 			yPos += 60;
-			drawLineWithBackground(spriteBatch, "Music", new Vector2(50, yPos) * textScale, headerScale);
+			drawLineWithBackground(spriteBatch, "Music", new Vector2(50, yPos) * textScale, headerScale, 1);
 			yPos += 35;
-			drawLineWithBackground(spriteBatch, "Kevin MacLeod", new Vector2(30, yPos) * textScale, titleScale);
+			drawLineWithBackground(spriteBatch, "Kevin MacLeod", new Vector2(30, yPos) * textScale, titleScale, 1);
 
 
-			drawControlInfo(spriteBatch, "Back", bButton);
+			drawControlInfo(spriteBatch, "Back", bButton, 0, 1);
 
 			spriteBatch.End();
 		}

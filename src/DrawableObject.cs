@@ -598,7 +598,7 @@ namespace Snakes
                 }
                 else
                 {
-                    boneTransform = Matrix.Zero;
+                    boneTransform = new Matrix();
                 }
 
                 // set effect values

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using Snakes.DataStore;
 using Snakes.PhysicObjects;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Blood;
-using Entrails;
+using BloodMarks = Snakes.Blood.BloodMarks;
+using EntrailsMarks = Snakes.Entrails.EntrailsMarks;
 using JigLibX.Collision;
 using JigLibX.Geometry;
 using JigLibX.Math;

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using RenderTools;
+using TextBlock = Snakes.RenderTools.TextBlock;
 using Microsoft.Xna.Framework.Input;
 
 namespace Snakes

@@ -62,8 +62,8 @@ namespace Snakes
                 strikeForce = 14;
                 damage = 2.5f;
                 RemoveOnHit = true;
-                setModel(RocketLauncher.bulletModel);
-                shootSoundInstance = RocketLauncher.thisShootSound.CreateInstance();
+                setModel(bulletModel);
+                shootSoundInstance = thisShootSound.CreateInstance();
                 useBigCollision = true;
             }
 
@@ -121,7 +121,7 @@ namespace Snakes
             {
                 removeInNextFrame = true;
                 targetHit = true;
-                SoundManager.Get.playSingleSound(RocketLauncher.explosionSound, 1f);
+                SoundManager.Get.playSingleSound(explosionSound, 1f);
                 explode(range);
             }
 
@@ -138,7 +138,7 @@ namespace Snakes
                     removeInNextFrame = true;
                     targetHit = true;
                     explode(range);
-                    SoundManager.Get.playSingleSound(RocketLauncher.explosionSound, 1f);
+                    SoundManager.Get.playSingleSound(explosionSound, 1f);
                 }
             }
         }

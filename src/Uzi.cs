@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
-using Snakes.Particles;
 
 namespace Snakes
 {
@@ -65,7 +64,7 @@ namespace Snakes
                 strikeForce = 1.3f;
                 damage = 0.2f;
                 RemoveOnHit = true;
-                setModel(Uzi.bulletModel);
+                setModel(bulletModel);
 
                 // Settings for the bullet's motion swing trail.
                 MotionSwingComponent.BaseAlpha = 100;
