@@ -131,7 +131,7 @@ namespace Snakes
                     requestArguments = "?device=" + TheGame.Get.GetDeviceID()+"&name=" + TheGame.Get.userName + "&score=" + Store.Get.Score.ToString(CultureInfo.InvariantCulture)
                             + "&night=" + NightMode.Get.CurrentNight.ToString(CultureInfo.InvariantCulture)
                             + "&authcode=" + hash;
-                    Uri uri = new Uri("http://www.score-server.example/yazd_pc_hs/set_gamer_score_878.php5"+requestArguments);
+                    Uri uri = new Uri(System.Configuration.ConfigurationManager.AppSettings["ScoreServer"] + "/yazd_pc_hs/set_gamer_score_878.php5"+requestArguments);
                     wreq = System.Net.WebRequest.Create(uri);
                     // In trial mode the request object is created but never sent, so rank stays
                     // -1. draw shows a trial message instead.

@@ -125,7 +125,7 @@ namespace Snakes
             if (TheGame.Get.IsTrial() || showLocal == true)
                 return;
             
-            Uri address = new Uri("http://highscores.example/yazd_pc_hs/request_top10_878.php5?device="+TheGame.Get.GetDeviceID());
+            Uri address = new Uri(System.Configuration.ConfigurationManager.AppSettings["ScoreServer"] + "/yazd_pc_hs/request_top10_878.php5?device="+TheGame.Get.GetDeviceID());
             wreq = WebRequest.Create(address);
             TheGame.RequestState state = new TheGame.RequestState();
             state.Request = wreq;

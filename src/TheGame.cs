@@ -395,7 +395,7 @@ namespace Snakes
         {
             try
             {
-                Uri requestURL = new Uri( "http://www.zombiescores.example/yazd_pc_hs/add_gamer_878.php5?device=" + GetDeviceID() );
+                Uri requestURL = new Uri( System.Configuration.ConfigurationManager.AppSettings[ "ScoreServer" ] + "/yazd_pc_hs/add_gamer_878.php5?device=" + GetDeviceID() );
                 WebRequest request = WebRequest.Create( requestURL );
 
                 RequestState state = new RequestState();
