@@ -1,72 +1,69 @@
 using System;
 using System.Collections;
 using System.Configuration;
-using System.Diagnostics;
 using System.Reflection;
-using System.Runtime.Serialization;
-using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Snakes;
+using Snakes.Tests;
 using Xunit;
 
 /// <summary>
-/// World scores: the game's own score submission (GameOverMode) and top-ten request
-/// (HighscoresMenu), sent to the address in App.config, answered by the score-server stand-in.
+/// Game over and world scores: the player's death leads to the name entry, and the game's own
+/// score submission (GameOverMode) and top-ten request (HighscoresMenu) go to the address in
+/// App.config, answered by the score-server stand-in.
 /// </summary>
+[Collection("Game")]
 public class ScoreServerTests
 {
-    const BindingFlags AnyMember = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+    readonly GameFixture fixture;
+
+    public ScoreServerTests(GameFixture fixture)
+    {
+        this.fixture = fixture;
+    }
 
     static object Field(object target, string name)
     {
-        return target.GetType().GetField(name, AnyMember).GetValue(target);
-    }
-
-    static void SetField(Type type, object target, string name, object value)
-    {
-        type.GetField(name, AnyMember).SetValue(target, value);
-    }
-
-    static bool WaitFor(Func<bool> done)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (!done() && watch.ElapsedMilliseconds < 10000)
-            Thread.Sleep(20);
-        return done();
+        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
     }
 
     [Fact]
-    public void SubmittedScoreComesBackInTopTen()
+    public void DeathLeadsToNameEntryAndTheScoreComesBackInTheWorldTopTen()
     {
         ScoreServer server = new ScoreServer(new Uri(ConfigurationManager.AppSettings["ScoreServer"]).Port);
         server.Start();
-        // A TheGame without a window: only the device ID and name the two requests read.
-        TheGame game = (TheGame)FormatterServices.GetUninitializedObject(typeof(TheGame));
-        SetField(typeof(TheGame), game, "deviceID1", 12345);
-        SetField(typeof(TheGame), game, "deviceID2", 678);
-        SetField(typeof(TheGame), null, "instance", game);
         try
         {
-            game.userName = "TEST PLAYER";
-            Store.Get.Score = 4321;
-            NightMode.Get.CurrentNight = 3;
-            SetField(typeof(GameOverMode), GameOverMode.Get, "nameEntered", true);
-            GameOverMode.Get.update(0f);
-            Assert.True(WaitFor(() => (int)Field(GameOverMode.Get, "playerRank") != -1));
-            Assert.Equal(1, (int)Field(GameOverMode.Get, "playerRank"));
+            fixture.NewGame();
+            fixture.Run(() =>
+            {
+                Store.Get.Score = 4321;
+                Player player = fixture.Game.Players[0];
+                player.getHit(100, new Vector3(1, 0, 0), new Vector3(player.Position, 1));
+            });
+            fixture.WaitFor(() => fixture.Game.CurrentMode is GameOverMode);
+            foreach (Keys key in new[] { Keys.T, Keys.E, Keys.S, Keys.T, Keys.Space, Keys.P, Keys.Enter })
+            {
+                fixture.Key(key, true);
+                fixture.Key(key, false);
+            }
+            Assert.Equal("TEST P", fixture.Run(() => fixture.Game.userName));
+            fixture.WaitFor(() => (int)Field(GameOverMode.Get, "playerRank") == 1, 10);
 
-            HighscoresMenu.loadContent();
-            HighscoresMenu.Get.setActive();
-            IList entries = (IList)Field(HighscoresMenu.Get, "highscoreEntries");
-            Assert.True(WaitFor(() => entries.Count > 0));
-            object entry = entries[0];
-            Assert.Equal("TEST PLAYER", Field(entry, "Name"));
+            // "Menu" on the game-over screen, then "World Scores" in the main menu.
+            fixture.WaitFor(() => (float)Field(GameOverMode.Get, "GameOverDurationTime") > 1);
+            fixture.Click(fixture.ScreenSize - new Vector2(75, 105));
+            fixture.WaitFor(() => fixture.Game.CurrentMenu is MainMenu);
+            fixture.Click(new Vector2(60, 20 + 2 * 50 + 10));
+            fixture.WaitFor(() => fixture.Game.CurrentMenu is HighscoresMenu && ((IList)Field(HighscoresMenu.Get, "highscoreEntries")).Count > 0, 10);
+            object entry = fixture.Run(() => ((IList)Field(HighscoresMenu.Get, "highscoreEntries"))[0]);
+            Assert.Equal("TEST P", Field(entry, "Name"));
             Assert.Equal(4321, Field(entry, "score"));
-            Assert.Equal(3, Field(entry, "night"));
-            Assert.Equal(Field(HighscoresMenu.Get, "playerRank"), Field(entry, "rank"));
+            Assert.Equal(1, Field(entry, "night"));
         }
         finally
         {
-            SetField(typeof(TheGame), null, "instance", null);
             server.Stop();
         }
     }
