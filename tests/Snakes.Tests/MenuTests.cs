@@ -31,6 +31,21 @@ namespace Snakes.Tests
         }
 
         [Fact]
+        public void ScoreThresholdsAndCreditsOpenFromTheMainMenuAndCloseBackToIt()
+        {
+            fixture.Run(() => fixture.Game.setCurrentMenu(MainMenu.Get));
+            fixture.Click(new Vector2(60, 20 + 1 * 50 + 10));
+            fixture.WaitFor(() => fixture.Game.CurrentMenu is HighscoresMenu && HighscoresMenu.Get.ShowLocal);
+            fixture.Click(fixture.ScreenSize - new Vector2(75, 35));
+            fixture.WaitFor(() => fixture.Game.CurrentMenu is MainMenu);
+
+            fixture.Click(new Vector2(60, 20 + 4 * 50 + 10));
+            fixture.WaitFor(() => fixture.Game.CurrentMenu is CreditsMenu);
+            fixture.Click(fixture.ScreenSize - new Vector2(75, 35));
+            fixture.WaitFor(() => fixture.Game.CurrentMenu is MainMenu);
+        }
+
+        [Fact]
         public void VolumesSetInOptionsAreSavedAndLoadedBack()
         {
             fixture.Run(() => fixture.Game.setCurrentMenu(MainMenu.Get));
