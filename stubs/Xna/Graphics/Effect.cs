@@ -48,7 +48,7 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    /// <summary>Keeps the last value set (arrays copied, as the effect copies them) and gives it back.</summary>
+    /// <summary>Keeps the last value set (arrays copied, as the effect copies them).</summary>
     public sealed class EffectParameter
     {
         object value;
@@ -66,24 +66,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetValue(Vector2[] value) { this.value = value.Clone(); }
         public void SetValue(Vector3 value) { this.value = value; }
         public void SetValue(Vector4[] value) { this.value = value.Clone(); }
-
-        public bool GetValueBoolean() { return (bool)value; }
-        public float GetValueSingle() { return (float)value; }
-        public float[] GetValueSingleArray(int count) { return array<float>(count); }
-        public Matrix GetValueMatrix() { return (Matrix)value; }
-        public Matrix[] GetValueMatrixArray(int count) { return array<Matrix>(count); }
-        public Texture2D GetValueTexture2D() { return (Texture2D)value; }
-        public Vector2[] GetValueVector2Array(int count) { return array<Vector2>(count); }
-        public Vector3 GetValueVector3() { return (Vector3)value; }
-        public Vector4[] GetValueVector4Array(int count) { return array<Vector4>(count); }
-
-        /// <summary>The first count elements set (zero past the end of what was set).</summary>
-        T[] array<T>(int count)
-        {
-            T[] set = (T[])value, result = new T[count];
-            Array.Copy(set, result, Math.Min(count, set.Length));
-            return result;
-        }
     }
 
     public sealed class EffectTechniqueCollection

@@ -8,38 +8,27 @@ namespace Microsoft.Xna.Framework.Input
         LeftShoulder = 256, RightShoulder = 512, A = 4096, B = 8192, X = 16384, Y = 32768
     }
 
+    /// <summary>No pad, so nothing is ever pressed.</summary>
     public struct GamePadButtons
     {
-        readonly Buttons buttons;
-
-        internal GamePadButtons(Buttons buttons) { this.buttons = buttons; }
-
-        public ButtonState A { get { return state(Buttons.A); } }
-        public ButtonState B { get { return state(Buttons.B); } }
-        public ButtonState X { get { return state(Buttons.X); } }
-        public ButtonState Y { get { return state(Buttons.Y); } }
-        public ButtonState Start { get { return state(Buttons.Start); } }
-        public ButtonState Back { get { return state(Buttons.Back); } }
-        public ButtonState LeftShoulder { get { return state(Buttons.LeftShoulder); } }
-        public ButtonState RightShoulder { get { return state(Buttons.RightShoulder); } }
-        public ButtonState LeftStick { get { return state(Buttons.LeftStick); } }
-        public ButtonState RightStick { get { return state(Buttons.RightStick); } }
-
-        ButtonState state(Buttons button) { return (buttons & button) != 0 ? ButtonState.Pressed : ButtonState.Released; }
+        public ButtonState A { get { return ButtonState.Released; } }
+        public ButtonState B { get { return ButtonState.Released; } }
+        public ButtonState X { get { return ButtonState.Released; } }
+        public ButtonState Y { get { return ButtonState.Released; } }
+        public ButtonState Start { get { return ButtonState.Released; } }
+        public ButtonState Back { get { return ButtonState.Released; } }
+        public ButtonState LeftShoulder { get { return ButtonState.Released; } }
+        public ButtonState RightShoulder { get { return ButtonState.Released; } }
+        public ButtonState LeftStick { get { return ButtonState.Released; } }
+        public ButtonState RightStick { get { return ButtonState.Released; } }
     }
 
     public struct GamePadDPad
     {
-        readonly Buttons buttons;
-
-        internal GamePadDPad(Buttons buttons) { this.buttons = buttons; }
-
-        public ButtonState Up { get { return state(Buttons.DPadUp); } }
-        public ButtonState Down { get { return state(Buttons.DPadDown); } }
-        public ButtonState Left { get { return state(Buttons.DPadLeft); } }
-        public ButtonState Right { get { return state(Buttons.DPadRight); } }
-
-        ButtonState state(Buttons button) { return (buttons & button) != 0 ? ButtonState.Pressed : ButtonState.Released; }
+        public ButtonState Up { get { return ButtonState.Released; } }
+        public ButtonState Down { get { return ButtonState.Released; } }
+        public ButtonState Left { get { return ButtonState.Released; } }
+        public ButtonState Right { get { return ButtonState.Released; } }
     }
 
     public struct GamePadThumbSticks
@@ -57,15 +46,13 @@ namespace Microsoft.Xna.Framework.Input
     /// <summary>The default state: not connected, nothing pressed, sticks and triggers at rest.</summary>
     public struct GamePadState
     {
-        readonly Buttons buttons;
-
         public bool IsConnected { get { return false; } }
-        public GamePadButtons Buttons { get { return new GamePadButtons(buttons); } }
-        public GamePadDPad DPad { get { return new GamePadDPad(buttons); } }
+        public GamePadButtons Buttons { get { return new GamePadButtons(); } }
+        public GamePadDPad DPad { get { return new GamePadDPad(); } }
         public GamePadThumbSticks ThumbSticks { get { return new GamePadThumbSticks(); } }
         public GamePadTriggers Triggers { get { return new GamePadTriggers(); } }
 
-        public bool IsButtonDown(Input.Buttons button) { return (buttons & button) == button; }
+        public bool IsButtonDown(Input.Buttons button) { return false; }
     }
 
     public static class GamePad

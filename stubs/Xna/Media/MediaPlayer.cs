@@ -8,12 +8,6 @@ namespace Microsoft.Xna.Framework.Media
 
         public static bool IsRepeating { get; set; }
         public static float Volume { get; set; } = 1f;
-        /// <summary>The song last played (not part of XNA's surface).</summary>
-        internal static Song Song { get; private set; }
-
-        public static void Play(Song song)
-        {
-            Song = song;
-        }
+        public static void Play(Song song) { }
     }
 }
