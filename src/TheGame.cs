@@ -102,7 +102,11 @@ namespace Snakes
 
         private static void nothing( IAsyncResult async )
         {
-            
+            try
+            {
+                ( (RequestState)async.AsyncState ).Request.EndGetResponse( async ).Close();
+            }
+            catch( Exception ) { }
         }
 
         private static TheGame instance;
@@ -388,7 +392,7 @@ namespace Snakes
             return deviceID1.ToString( CultureInfo.InvariantCulture ) + deviceID2.ToString( CultureInfo.InvariantCulture );
         }
         /// <summary>
-        /// Fire-and-forget request: the callback ignores the result and any exception is swallowed,
+        /// Fire-and-forget request: the callback closes the response unread and any exception is swallowed,
         /// so startup never depends on the network.
         /// </summary>
         private void ReportFirstLaunch()

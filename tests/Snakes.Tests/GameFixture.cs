@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -12,9 +13,11 @@ namespace Snakes.Tests
 {
     /// <summary>
     /// The real game, started as Program.Main starts it (new TheGame(), Run) on its own thread, once
-    /// for every test in the "Game" collection (TheGame is a singleton). Construction returns when
-    /// the loading is done and the main menu is up. Dispose quits through the main menu's Quit and
-    /// fails if that does not end Run (Quit ends the one game, so no test can run after it).
+    /// for every test in the "Game" collection (TheGame is a singleton), with the score-server
+    /// stand-in at App.config's address started first, as the README orders, so that it gets the
+    /// first launch's report. Construction returns when the loading is done and the main menu is
+    /// up. Dispose quits through the main menu's Quit and fails if that does not end Run (Quit ends
+    /// the one game, so no test can run after it).
     /// </summary>
     public class GameFixture : IDisposable
     {
@@ -43,6 +46,7 @@ namespace Snakes.Tests
 
         readonly Thread thread;
         readonly ActionPump pump;
+        readonly ScoreServer server = new ScoreServer(new Uri(ConfigurationManager.AppSettings["ScoreServer"]).Port);
         readonly string saveFolder = Path.Combine(Path.GetTempPath(), "snakes-tests-" + Guid.NewGuid());
         Exception runException;
 
@@ -51,6 +55,7 @@ namespace Snakes.Tests
             // Mono keeps IsolatedStorage (the savegame) under XDG_CONFIG_HOME: every run starts
             // from a first launch and leaves the user's savegame alone.
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", saveFolder);
+            server.Start();
             thread = new Thread(() =>
             {
                 try
@@ -186,6 +191,7 @@ namespace Snakes.Tests
             {
                 Game.Exit();
                 thread.Join(30000);
+                server.Stop();
                 if (Directory.Exists(saveFolder))
                     Directory.Delete(saveFolder, true);
             }
