@@ -271,8 +271,6 @@ namespace Snakes
             // this weapon; the owner's reloading speed scales it.
             if (ammoLeft <= 0 && Store.Get.findItem(this.getWeaponId(), Store.StoreItem.ItemType.Weapon).availableAmmo > 0)
                 reloadProgress += time * Owner.ReloadingSpeed;
-            // ammoCollected sets reloadProgress to reloadTime, so a full magazine is granted on
-            // the next update without waiting.
             if (reloadProgress >= this.reloadTime)
             {
                 reloadProgress = 0;
@@ -352,7 +350,8 @@ namespace Snakes
 
         public override void ammoCollected()
         {
-            reloadProgress = reloadTime;
+            ammoLeft = 1;
+            reloadProgress = 0;
         }
 
         public abstract class Bullet : GameObject

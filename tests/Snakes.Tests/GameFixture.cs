@@ -148,8 +148,27 @@ namespace Snakes.Tests
         /// <summary>Holds the left mouse button down in the game's window, or lets it go.</summary>
         public void LeftButton(bool down)
         {
+            mouseButton(0x100000, down);
+        }
+
+        /// <summary>Holds the right mouse button down in the game's window, or lets it go.</summary>
+        public void RightButton(bool down)
+        {
+            mouseButton(0x200000, down);
+        }
+
+        /// <summary>Rolls the mouse wheel by one step, up (away from the player) or down.</summary>
+        public void WheelStep(bool up)
+        {
+            FieldInfo wheel = typeof(Mouse).GetField("ScrollWheel", BindingFlags.Static | BindingFlags.NonPublic);
+            Run(() => wheel.SetValue(null, (int)wheel.GetValue(null) + (up ? 120 : -120)));
+        }
+
+        /// <summary>Sets a button (its WinForms MouseButtons value) as the window's mouse events do.</summary>
+        void mouseButton(int button, bool down)
+        {
             MethodInfo setButton = typeof(Mouse).GetMethod("SetButton", BindingFlags.Static | BindingFlags.NonPublic);
-            Run(() => setButton.Invoke(null, new object[] { Enum.ToObject(setButton.GetParameters()[0].ParameterType, 0x100000), down }));
+            Run(() => setButton.Invoke(null, new object[] { Enum.ToObject(setButton.GetParameters()[0].ParameterType, button), down }));
         }
 
         /// <summary>Moves the crosshair (which the mouse moves) to a point of the screen and clicks there.</summary>

@@ -1,10 +1,13 @@
+using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace Snakes.Tests
 {
     /// <summary>
-    /// The day's shop (DayMode), driven by left clicks at the crosshair as a player drives it.
+    /// The day's shop (DayMode), driven by left clicks at the crosshair as a player drives it, and
+    /// what it sells at work in the night that follows.
     /// </summary>
     [Collection("Game")]
     public class ShopTests
@@ -27,6 +30,11 @@ namespace Snakes.Tests
         // The viewport is read on the game thread: while it draws, a render target's can be set.
         Vector2 place() { return fixture.Run(() => RenderTools.CurrentViewportSize) - new Vector2(75, 105); }
         Vector2 startNight() { return fixture.Run(() => RenderTools.CurrentViewportSize) - new Vector2(75, 35); }
+
+        static float field(object target, string name)
+        {
+            return (float)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
 
         /// <summary>A new game's day with this cash, the player on the cell at the level centre.</summary>
         void startDay(float cash)
@@ -152,6 +160,60 @@ namespace Snakes.Tests
 
             Assert.IsType<WoodenObstacle>(fixture.Run(() => Level.Get.ObstacleGhost));
             Assert.Single(fixture.Run(() => Level.Get.Obstacles.ToArray()));
+        }
+
+        [Fact]
+        public void AtNightTheMouseSwitchesToTheBoughtUziWhichReloadsFromTheStoreAmmoOnly()
+        {
+            startDay(1000);
+            fixture.Click(row(UziIndex));
+            fixture.Click(ammoAt(UziIndex));
+            fixture.Click(startNight());
+            fixture.WaitFor(() => TheGame.Get.CurrentMode is NightMode && NightMode.Get.nightDurationTime > 1);
+            Player player = fixture.Run(() => TheGame.Get.Players[0]);
+            Store.StoreItem uzi = fixture.Run(() => Store.Get.Items[UziIndex]);
+            Assert.IsType<Pistol>(fixture.Run(() => player.getCurrentWeapon()));
+
+            fixture.RightButton(true);
+            fixture.WaitFor(() => player.getCurrentWeapon() is Uzi, 5);
+            fixture.RightButton(false);
+            Weapon weapon = fixture.Run(() => player.getCurrentWeapon());
+
+            // A magazine fired empty takes one ammo from the store and is full again.
+            fixture.LeftButton(true);
+            fixture.WaitFor(() => field(weapon, "ammoLeft") <= 0, 10);
+            fixture.LeftButton(false);
+            fixture.WaitFor(() => field(weapon, "ammoLeft") == 1, 5);
+            Assert.Equal(0, uzi.availableAmmo);
+
+            // With the store out of ammo, an empty Uzi stays empty.
+            fixture.LeftButton(true);
+            fixture.WaitFor(() => field(weapon, "ammoLeft") <= 0, 10);
+            fixture.LeftButton(false);
+            float emptiedAt = fixture.Run(() => NightMode.Get.nightDurationTime);
+            fixture.WaitFor(() => NightMode.Get.nightDurationTime > emptiedAt + field(weapon, "reloadTime"), 10);
+            Assert.True(fixture.Run(() => field(weapon, "ammoLeft") <= 0 && weapon.getAmmoBarValue() == 0));
+
+            fixture.WheelStep(true);
+            fixture.WaitFor(() => player.getCurrentWeapon() is Pistol, 5);
+        }
+
+        [Fact]
+        public void AMountedTurretKillsZombiesUntilItsAmmoIsOutThenZombiesDestroyIt()
+        {
+            startDay(10000);
+            fixture.Click(row(TurretIndex));
+            fixture.Click(place());
+            fixture.Click(row(UziIndex));
+            fixture.Click(ammoAt(UziIndex));
+            fixture.Click(mount(UziIndex));
+            Turret turret = fixture.Run(() => Level.Get.getTurret());
+            fixture.Click(startNight());
+
+            // The player does not shoot.
+            fixture.WaitFor(() => Store.Get.Killed > 0, 60);
+            fixture.WaitFor(() => turret.IsDestroyed, 120);
+            Assert.DoesNotContain(turret, fixture.Run(() => Level.Get.Obstacles.ToArray()));
         }
     }
 }
