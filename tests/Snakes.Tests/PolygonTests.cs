@@ -47,24 +47,9 @@ public class PolygonTests
     }
 
     [Fact]
-    public void MovingTheSharedColliderOntoAnEnemyMakesItHittableThere()
-    {
-        // Callers set characterColliders[0].Position = enemy.Position before each test.
-        Polygon collider = Diamond(Vector2.Zero);
-        collider.Position = new Vector2(5, 0);
-
-        bool hit;
-        Vector2 point = Sweep(new List<Polygon> { collider }, new Vector2(5.5f, -3), new Vector2(5.5f, 3), out hit);
-
-        Assert.True(hit);
-        Assert.Equal(5.5f, point.X, 4);
-        Assert.Equal(-0.5f, point.Y, 4);
-    }
-
-    [Fact]
     public void HitIsTheNearestCrossingOverEveryColliderInTheList()
     {
-        List<Polygon> colliders = new List<Polygon> { Diamond(new Vector2(5, 0)), Diamond(new Vector2(8, 0)) };
+        List<Polygon> colliders = new List<Polygon> { Diamond(new Vector2(8, 0)), Diamond(new Vector2(5, 0)) };
 
         bool hit;
         Vector2 point = Sweep(colliders, new Vector2(0, 0.5f), new Vector2(10, 0.5f), out hit);

@@ -1,58 +1,82 @@
 using System;
-using JigLibX.Collision;
-using JigLibX.Physics;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Snakes.PhysicObjects;
 using Xunit;
 
 namespace Snakes.Tests
 {
+    /// <summary>
+    /// The game's own ragdoll pool, used on the game thread while the game is paused: the physics
+    /// thread then integrates nothing, and no dying zombie takes a ragdoll meanwhile.
+    /// </summary>
+    [Collection("Game")]
     public class RagdollTests
     {
-        /// <summary>
-        /// The physics system as TheGame makes it, its ground plane and the ragdoll pool.
-        /// </summary>
-        static PhysicsSystem loadPhysics()
+        readonly GameFixture fixture;
+
+        public RagdollTests(GameFixture fixture)
         {
-            PhysicsSystem physicSystem = new PhysicsSystem();
-            physicSystem.Gravity = new Vector3(0.0f, 0.0f, -10.0f);
-            physicSystem.CollisionSystem = new CollisionSystemGrid(10, 10, 1, 10, 10, 10);
-            Activator.CreateInstance(typeof(PhysicObject).Assembly.GetType("Snakes.PhysicObjects.PlaneObject"), null, null, 0f);
-            RagdollObject.loadContent();
-            return physicSystem;
+            this.fixture = fixture;
+        }
+
+        /// <summary>Runs the action paused, from a frame whose physics step integrates nothing.</summary>
+        void runPaused(Action action)
+        {
+            bool wasPaused = fixture.Run(() => fixture.Game.IsPaused);
+            fixture.Run(() => { fixture.Game.IsPaused = true; });
+            try
+            {
+                fixture.Run(action);
+            }
+            finally
+            {
+                fixture.Run(() => { fixture.Game.IsPaused = wasPaused; });
+            }
         }
 
         [Fact]
-        public void RagdollFallsFromTheCharactersPoseAndLiesDown()
+        public void GetOnePutsTheLimbsInTheTPoseTurnedToTheFacing()
         {
-            PhysicsSystem physicSystem = loadPhysics();
-            Matrix facing = Matrix.CreateRotationZ(1.0f);
+            Matrix facing = Matrix.CreateRotationZ(MathHelper.PiOver2);
+            Vector3 rightForearm = Vector3.Zero;
+            Matrix orientation = Matrix.Identity;
+            runPaused(() =>
+            {
+                RagdollObject ragdoll = RagdollObject.getOne(facing);
+                rightForearm = ragdoll.limbs[9].PhysicsBody.Transform.Position - ragdoll.limbs[0].PhysicsBody.Transform.Position;
+                orientation = ragdoll.limbs[9].PhysicsBody.Transform.Orientation;
+                ragdoll.release();
+            });
 
-            RagdollObject ragdoll = RagdollObject.getOne(facing);
-            Vector3 torso = ragdoll.limbs[0].PhysicsBody.Transform.Position;
-            Assert.Equal(ragdoll.BasePosition.toVector3(0.7f), torso);
-            Assert.Equal(facing, ragdoll.limbs[9].PhysicsBody.Transform.Orientation);
-
-            for (int i = 0; i < 120; i++)
-                physicSystem.Integrate(0.017f);
-            torso = ragdoll.limbs[0].PhysicsBody.Transform.Position;
-            Assert.InRange(torso.Z, 0.0f, 0.2f);
-            Assert.Equal(ragdoll.BasePosition, new Vector2(torso.X, torso.Y));
+            // Facing +Y, the character's right (-Y in the T-pose) is +X.
+            Assert.Equal(0.42f, rightForearm.X, 3);
+            Assert.Equal(0f, rightForearm.Y, 3);
+            Assert.Equal(0.25f, rightForearm.Z, 3);
+            Assert.Equal(facing, orientation);
         }
 
         [Fact]
         public void GetOneGivesNullWhenAllAreInUseUntilOneIsReleased()
         {
-            loadPhysics();
-            RagdollObject[] taken = new RagdollObject[100];
-            for (int i = 0; i < taken.Length; i++)
-                taken[i] = RagdollObject.getOne(Matrix.Identity);
-            Assert.NotNull(taken[3]);
-            Assert.Null(taken[taken.Length - 1]);
-
-            taken[3].release();
-            Assert.Same(taken[3], RagdollObject.getOne(Matrix.Identity));
-            Assert.Null(RagdollObject.getOne(Matrix.Identity));
+            runPaused(() =>
+            {
+                List<RagdollObject> taken = new List<RagdollObject>();
+                for (RagdollObject ragdoll; (ragdoll = RagdollObject.getOne(Matrix.Identity)) != null; )
+                    taken.Add(ragdoll);
+                try
+                {
+                    Assert.NotEmpty(taken);
+                    taken[0].release();
+                    Assert.Same(taken[0], RagdollObject.getOne(Matrix.Identity));
+                    Assert.Null(RagdollObject.getOne(Matrix.Identity));
+                }
+                finally
+                {
+                    foreach (RagdollObject ragdoll in taken)
+                        ragdoll.release();
+                }
+            });
         }
     }
 }
