@@ -10,7 +10,6 @@ namespace JigLibX.Physics
         internal Transform transform = new Transform(Vector3.Zero, Matrix.Identity);
         /// <summary>The force gathered for the current step.</summary>
         internal Vector3 force;
-        Matrix bodyInvInertia = Matrix.Identity;
 
         public Body()
         {
@@ -44,11 +43,9 @@ namespace JigLibX.Physics
             PhysicsSystem.CurrentPhysicsSystem.bodies.Remove(this);
         }
 
+        /// <summary>Taken and dropped: a point mass does not turn.</summary>
         public void SetBodyInvInertia(float xx, float yy, float zz)
         {
-            bodyInvInertia.M11 = xx;
-            bodyInvInertia.M22 = yy;
-            bodyInvInertia.M33 = zz;
         }
 
         /// <summary>Called at the start of each step to gather the step's force: by default gravity.</summary>

@@ -6,8 +6,8 @@
 //   SpriteFont   NAME.spritefont  XNA's font description XML: FontName, Size, Spacing, Style (Regular, Bold,
 //                                 Italic, "Bold, Italic"), CharacterRegions/CharacterRegion with one Start and
 //                                 one End character each (e.g. &#32; and &#126;), DefaultCharacter if any.
-//   SoundEffect  NAME.wav         a PCM WAV, silent; its length is its data size over the byte rate of "fmt ".
-//   Song         NAME.wav         as above; nothing is read from it.
+//   SoundEffect  NAME.wav         a PCM WAV, silent; nothing is read from it.
+//   Song         NAME.wav         as above.
 //   Effect       NAME.fx          empty; the effect hands out whatever parameter or technique is asked of it.
 //   Model        NAME.xml         <Model> holding, bones parents first:
 //     <Bone Name="n" Parent="i" Translation="x y z" Rotation="x y z" />
@@ -79,7 +79,11 @@ namespace Microsoft.Xna.Framework.Content
                     return new Texture2D(device, new Bitmap(bitmap));
             }
             if (type == typeof(SpriteFont)) return readFont(find(name, ".spritefont"));
-            if (type == typeof(SoundEffect)) return new SoundEffect(readWavDuration(find(name, ".wav")));
+            if (type == typeof(SoundEffect))
+            {
+                find(name, ".wav");
+                return new SoundEffect();
+            }
             if (type == typeof(Song))
             {
                 find(name, ".wav");
@@ -137,23 +141,6 @@ namespace Microsoft.Xna.Framework.Content
         static char fontChar(string text)
         {
             return text.Length == 1 ? text[0] : text.Trim()[0];
-        }
-
-        static TimeSpan readWavDuration(string path)
-        {
-            using (BinaryReader reader = new BinaryReader(File.OpenRead(path)))
-            {
-                reader.ReadBytes(12); // "RIFF", size, "WAVE"
-                int byteRate = 0;
-                while (true)
-                {
-                    string id = new string(reader.ReadChars(4));
-                    int size = reader.ReadInt32();
-                    if (id == "data") return TimeSpan.FromTicks((long)size * TimeSpan.TicksPerSecond / byteRate);
-                    byte[] chunk = reader.ReadBytes(size + (size & 1));
-                    if (id == "fmt ") byteRate = BitConverter.ToInt32(chunk, 8);
-                }
-            }
         }
 
         static Model readModel(GraphicsDevice device, string path)

@@ -1,6 +1,5 @@
 // Stand-in for XNA Framework 3.1's Effect and its parameters, techniques and passes, not the originals:
-// an effect hands out any parameter or technique asked for by name and keeps the values set on its
-// parameters; it draws nothing.
+// an effect hands out any parameter or technique asked for by name; it draws nothing.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -48,24 +47,22 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    /// <summary>Keeps the last value set (arrays copied, as the effect copies them).</summary>
+    /// <summary>Takes the values set on it; nothing draws with them.</summary>
     public sealed class EffectParameter
     {
-        object value;
-
         internal EffectParameter(string name) { Name = name; }
 
         public string Name { get; private set; }
 
-        public void SetValue(bool value) { this.value = value; }
-        public void SetValue(float value) { this.value = value; }
-        public void SetValue(float[] value) { this.value = value.Clone(); }
-        public void SetValue(Matrix value) { this.value = value; }
-        public void SetValue(Matrix[] value) { this.value = value.Clone(); }
-        public void SetValue(Texture value) { this.value = value; }
-        public void SetValue(Vector2[] value) { this.value = value.Clone(); }
-        public void SetValue(Vector3 value) { this.value = value; }
-        public void SetValue(Vector4[] value) { this.value = value.Clone(); }
+        public void SetValue(bool value) { }
+        public void SetValue(float value) { }
+        public void SetValue(float[] value) { }
+        public void SetValue(Matrix value) { }
+        public void SetValue(Matrix[] value) { }
+        public void SetValue(Texture value) { }
+        public void SetValue(Vector2[] value) { }
+        public void SetValue(Vector3 value) { }
+        public void SetValue(Vector4[] value) { }
     }
 
     public sealed class EffectTechniqueCollection

@@ -25,12 +25,9 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class VertexDeclaration : GraphicsResource
     {
-        readonly VertexElement[] elements;
-
         public VertexDeclaration(GraphicsDevice graphicsDevice, VertexElement[] elements)
         {
             GraphicsDevice = graphicsDevice;
-            this.elements = (VertexElement[])elements.Clone();
         }
     }
 

@@ -43,10 +43,9 @@ namespace Microsoft.Xna.Framework.Input
         public float Right { get; private set; }
     }
 
-    /// <summary>The default state: not connected, nothing pressed, sticks and triggers at rest.</summary>
+    /// <summary>The default state: nothing pressed, sticks and triggers at rest.</summary>
     public struct GamePadState
     {
-        public bool IsConnected { get { return false; } }
         public GamePadButtons Buttons { get { return new GamePadButtons(); } }
         public GamePadDPad DPad { get { return new GamePadDPad(); } }
         public GamePadThumbSticks ThumbSticks { get { return new GamePadThumbSticks(); } }

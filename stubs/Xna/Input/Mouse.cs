@@ -8,27 +8,20 @@ namespace Microsoft.Xna.Framework.Input
 
     public struct MouseState
     {
-        public MouseState(int x, int y, int scrollWheel, ButtonState leftButton, ButtonState middleButton, ButtonState rightButton,
-            ButtonState xButton1, ButtonState xButton2) : this()
+        internal MouseState(int x, int y, int scrollWheel, ButtonState leftButton, ButtonState rightButton) : this()
         {
             X = x;
             Y = y;
             ScrollWheelValue = scrollWheel;
             LeftButton = leftButton;
-            MiddleButton = middleButton;
             RightButton = rightButton;
-            XButton1 = xButton1;
-            XButton2 = xButton2;
         }
 
         public int X { get; private set; }
         public int Y { get; private set; }
         public int ScrollWheelValue { get; private set; }
         public ButtonState LeftButton { get; private set; }
-        public ButtonState MiddleButton { get; private set; }
         public ButtonState RightButton { get; private set; }
-        public ButtonState XButton1 { get; private set; }
-        public ButtonState XButton2 { get; private set; }
     }
 
     /// <summary>
@@ -44,8 +37,7 @@ namespace Microsoft.Xna.Framework.Input
         {
             Form window = GameForm.Current;
             Point position = window == null ? Point.Empty : window.PointToClient(Cursor.Position);
-            return new MouseState(position.X, position.Y, ScrollWheel, state(MouseButtons.Left), state(MouseButtons.Middle),
-                state(MouseButtons.Right), state(MouseButtons.XButton1), state(MouseButtons.XButton2));
+            return new MouseState(position.X, position.Y, ScrollWheel, state(MouseButtons.Left), state(MouseButtons.Right));
         }
 
         /// <summary>Moves the pointer to (x, y) in the game window's client area.</summary>
