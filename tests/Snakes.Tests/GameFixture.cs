@@ -157,11 +157,11 @@ namespace Snakes.Tests
             mouseButton(0x200000, down);
         }
 
-        /// <summary>Rolls the mouse wheel by one step, up (away from the player) or down.</summary>
-        public void WheelStep(bool up)
+        /// <summary>Rolls the mouse wheel one step up (away from the player).</summary>
+        public void WheelStepUp()
         {
             FieldInfo wheel = typeof(Mouse).GetField("ScrollWheel", BindingFlags.Static | BindingFlags.NonPublic);
-            Run(() => wheel.SetValue(null, (int)wheel.GetValue(null) + (up ? 120 : -120)));
+            Run(() => wheel.SetValue(null, (int)wheel.GetValue(null) + 120));
         }
 
         /// <summary>Sets a button (its WinForms MouseButtons value) as the window's mouse events do.</summary>
@@ -169,6 +169,12 @@ namespace Snakes.Tests
         {
             MethodInfo setButton = typeof(Mouse).GetMethod("SetButton", BindingFlags.Static | BindingFlags.NonPublic);
             Run(() => setButton.Invoke(null, new object[] { Enum.ToObject(setButton.GetParameters()[0].ParameterType, button), down }));
+        }
+
+        /// <summary>The value of a field of the game's, public or not.</summary>
+        public static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
         }
 
         /// <summary>Moves the crosshair (which the mouse moves) to a point of the screen and clicks there.</summary>

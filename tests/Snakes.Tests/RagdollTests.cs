@@ -23,8 +23,12 @@ namespace Snakes.Tests
         /// <summary>Runs the action paused, from a frame whose physics step integrates nothing.</summary>
         void runPaused(Action action)
         {
-            bool wasPaused = fixture.Run(() => fixture.Game.IsPaused);
-            fixture.Run(() => { fixture.Game.IsPaused = true; });
+            bool wasPaused = fixture.Run(() =>
+            {
+                bool paused = fixture.Game.IsPaused;
+                fixture.Game.IsPaused = true;
+                return paused;
+            });
             try
             {
                 fixture.Run(action);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Snakes;
@@ -23,11 +22,6 @@ public class ScoreServerTests
         this.fixture = fixture;
     }
 
-    static object Field(object target, string name)
-    {
-        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
-    }
-
     [Fact]
     public void DeathLeadsToNameEntryAndTheScoreComesBackInTheWorldTopTen()
     {
@@ -45,17 +39,17 @@ public class ScoreServerTests
             fixture.Key(key, false);
         }
         Assert.Equal("TEST P", fixture.Run(() => fixture.Game.userName));
-        fixture.WaitFor(() => (int)Field(GameOverMode.Get, "playerRank") == 1, 10);
+        fixture.WaitFor(() => (int)GameFixture.Field(GameOverMode.Get, "playerRank") == 1, 10);
 
         // "Menu" on the game-over screen, then "World Scores" in the main menu.
-        fixture.WaitFor(() => (float)Field(GameOverMode.Get, "GameOverDurationTime") > 1);
+        fixture.WaitFor(() => (float)GameFixture.Field(GameOverMode.Get, "GameOverDurationTime") > 1);
         fixture.Click(fixture.ScreenSize - new Vector2(75, 105));
         fixture.WaitFor(() => fixture.Game.CurrentMenu is MainMenu);
         fixture.Click(new Vector2(60, 20 + 2 * 50 + 10));
-        fixture.WaitFor(() => fixture.Game.CurrentMenu is HighscoresMenu && ((IList)Field(HighscoresMenu.Get, "highscoreEntries")).Count > 0, 10);
-        object entry = fixture.Run(() => ((IList)Field(HighscoresMenu.Get, "highscoreEntries"))[0]);
-        Assert.Equal("TEST P", Field(entry, "Name"));
-        Assert.Equal(4321, Field(entry, "score"));
-        Assert.Equal(1, Field(entry, "night"));
+        fixture.WaitFor(() => fixture.Game.CurrentMenu is HighscoresMenu && ((IList)GameFixture.Field(HighscoresMenu.Get, "highscoreEntries")).Count > 0, 10);
+        object entry = fixture.Run(() => ((IList)GameFixture.Field(HighscoresMenu.Get, "highscoreEntries"))[0]);
+        Assert.Equal("TEST P", GameFixture.Field(entry, "Name"));
+        Assert.Equal(4321, GameFixture.Field(entry, "score"));
+        Assert.Equal(1, GameFixture.Field(entry, "night"));
     }
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -30,11 +29,6 @@ namespace Snakes.Tests
         // The viewport is read on the game thread: while it draws, a render target's can be set.
         Vector2 place() { return fixture.Run(() => RenderTools.CurrentViewportSize) - new Vector2(75, 105); }
         Vector2 startNight() { return fixture.Run(() => RenderTools.CurrentViewportSize) - new Vector2(75, 35); }
-
-        static float field(object target, string name)
-        {
-            return (float)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-        }
 
         /// <summary>A new game's day with this cash, the player on the cell at the level centre.</summary>
         void startDay(float cash)
@@ -181,20 +175,20 @@ namespace Snakes.Tests
 
             // A magazine fired empty takes one ammo from the store and is full again.
             fixture.LeftButton(true);
-            fixture.WaitFor(() => field(weapon, "ammoLeft") <= 0, 10);
+            fixture.WaitFor(() => (float)GameFixture.Field(weapon, "ammoLeft") <= 0, 10);
             fixture.LeftButton(false);
-            fixture.WaitFor(() => field(weapon, "ammoLeft") == 1, 5);
+            fixture.WaitFor(() => (float)GameFixture.Field(weapon, "ammoLeft") == 1, 5);
             Assert.Equal(0, uzi.availableAmmo);
 
             // With the store out of ammo, an empty Uzi stays empty.
             fixture.LeftButton(true);
-            fixture.WaitFor(() => field(weapon, "ammoLeft") <= 0, 10);
+            fixture.WaitFor(() => (float)GameFixture.Field(weapon, "ammoLeft") <= 0, 10);
             fixture.LeftButton(false);
             float emptiedAt = fixture.Run(() => NightMode.Get.nightDurationTime);
-            fixture.WaitFor(() => NightMode.Get.nightDurationTime > emptiedAt + field(weapon, "reloadTime"), 10);
-            Assert.True(fixture.Run(() => field(weapon, "ammoLeft") <= 0 && weapon.getAmmoBarValue() == 0));
+            fixture.WaitFor(() => NightMode.Get.nightDurationTime > emptiedAt + (float)GameFixture.Field(weapon, "reloadTime"), 10);
+            Assert.True(fixture.Run(() => (float)GameFixture.Field(weapon, "ammoLeft") <= 0 && weapon.getAmmoBarValue() == 0));
 
-            fixture.WheelStep(true);
+            fixture.WheelStepUp();
             fixture.WaitFor(() => player.getCurrentWeapon() is Pistol, 5);
         }
 
