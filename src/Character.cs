@@ -182,8 +182,8 @@ namespace Snakes
         {
             Vector2 oldPost = Position;
             base.update(time);
-            // Dead characters skip collision, animation and the grid update, so timeAfterDeath
-            // only advances while alive.
+            timeAfterDeath += time;
+            // Dead characters skip collision, animation and the grid update.
             if (isDead)
                 return;
             wasPositionClamped = false;
@@ -216,7 +216,6 @@ namespace Snakes
             // Clamps again, since the push-out may have moved the character off the map.
             checkClampPosition();
 
-            timeAfterDeath += time;
             updateCollisions();
             isWalking = MovementVector != Vector2.Zero;
             animate();

@@ -352,7 +352,7 @@ namespace Snakes
                 timeLeftForTargetUpdate = Extensions.randomFloat(TheGame.Random) * 2;
                 findTarget();
                 float chance;
-                chance = baseExtraSpeedChance * (1 + (1 - Level.Get.Enemies.Count / 40));
+                chance = baseExtraSpeedChance * (1 + (1 - Level.Get.Enemies.Count / 40f));
                 // A burst lasts 4 to 8 seconds at +1.5 speed. It can only start when a target was
                 // found.
                 if (Extensions.randomFloat(TheGame.Random) < chance && target != null)
@@ -459,7 +459,7 @@ namespace Snakes
             GameObject oldTarget = target;
 
             float minDistance = (Position - TheGame.Get.Players[0].Position).LengthSquared();
-            if (!TheGame.Get.Players[1].IsDead)
+            if (!TheGame.Get.Players[1].IsDead && (TheGame.Get.Players[0].IsDead || (Position - TheGame.Get.Players[1].Position).LengthSquared() < minDistance))
                 minDistance = (Position - TheGame.Get.Players[1].Position).LengthSquared();
 
 
@@ -674,6 +674,7 @@ namespace Snakes
 
 
             neighbors.Clear();
+            neighborsDistances.Clear();
             foreach (Enemy enemy in Level.Get.Enemies)
                 if ((enemy.Position - Position).LengthSquared() < 100 && enemy != this)
                 {

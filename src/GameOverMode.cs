@@ -42,11 +42,12 @@ namespace Snakes
         /// </summary>
         private void ProcessResponse(IAsyncResult asyncResult)
         {
+            System.Net.WebResponse resp = null;
             try
             {
                 // Any network or parse failure is swallowed by the catch, so rank stays -1 and
                 // after 20 seconds the screen reports "Unable to connect".
-                System.Net.WebResponse resp = wreq.EndGetResponse(asyncResult);
+                resp = wreq.EndGetResponse(asyncResult);
                 System.IO.Stream stream = resp.GetResponseStream();
                 System.IO.StreamReader sr = new System.IO.StreamReader(stream);
                 string response = sr.ReadToEnd();
@@ -70,6 +71,12 @@ namespace Snakes
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                // Closing the response closes its stream too.
+                if (resp != null)
+                    resp.Close();
             }
         }
 
@@ -264,7 +271,7 @@ namespace Snakes
         {
             float factor = Math.Min(1, GameOverDurationTime / gameOverInfoBlendTime);
             float zoomFactor = factor * 0.25f + 1;
-            Color color = Menu.fontColor.fromAlpha(Math.Min(1, gameOverInfoBlendTime));
+            Color color = Menu.fontColor.fromAlpha(factor);
             string text = "You are dead";
             Vector2 inflate = new Vector2(450, 360) * zoomFactor;
             Vector2 topLeft = (RenderTools.CurrentViewportSize - inflate) * 0.5f;
@@ -306,15 +313,15 @@ namespace Snakes
                 else
                 {
                     ws += playerRank.ToString(CultureInfo.InvariantCulture);
-                    // Suffix comes from the last digit only, so 11 gives "11st" and 12 gives
-                    // "12nd".
-                    if (playerRank % 10 == 1)
+                    // Suffix comes from the last digit, except 11 to 13 (and 111 to 113, ...),
+                    // which take "th".
+                    if (playerRank % 10 == 1 && playerRank % 100 != 11)
                         ws += "st";
                     else
-                        if (playerRank % 10 == 2)
+                        if (playerRank % 10 == 2 && playerRank % 100 != 12)
                             ws += "nd";
                         else
-                            if (playerRank % 10 == 3)
+                            if (playerRank % 10 == 3 && playerRank % 100 != 13)
                                 ws += "rd";
                             else
                                 ws += "th";

@@ -64,9 +64,12 @@ namespace Snakes
         /// </summary>
         private void ProcessResponse(IAsyncResult asyncResult) 
         {
+            System.Net.WebResponse wresp = null;
             try
             {
-                System.Net.WebResponse wresp = wreq.EndGetResponse(asyncResult);
+                // The request is the one this response belongs to: wreq may already hold a newer
+                // one if the menu was opened again meanwhile.
+                wresp = ((TheGame.RequestState)asyncResult.AsyncState).Request.EndGetResponse(asyncResult);
                 System.IO.Stream rstream = wresp.GetResponseStream();
                 System.IO.StreamReader srreader = new System.IO.StreamReader(rstream);
                 //first line: 7327 playerRank playersCount
@@ -81,9 +84,10 @@ namespace Snakes
                     playerRank = TheGame.readInt(ref firstline);
                     playersCount = TheGame.readInt(ref firstline);
                 }
-                // Entries are cleared only once the response has arrived and its first line is
-                // read, so a failed request leaves the list empty.
-                highscoreEntries.Clear();
+                // The rows are parsed into a list of their own and replace the shown ones at once,
+                // under the lock that draw holds while it reads them; a failed request leaves the
+                // list empty.
+                List<HighscoreEntry> entries = new List<HighscoreEntry>();
                 //one line for single entry: rank score night Name
                 try
                 {
@@ -99,12 +103,17 @@ namespace Snakes
                         he.night = TheGame.readInt(ref lineon);
                         // Whatever readInt leaves of the line is used as the name.
                         he.Name = lineon;
-                        highscoreEntries.Add(he);
+                        entries.Add(he);
                     }
                 }
                 catch (Exception)
                 {
                     //don't crash the game if the response was wrong
+                }
+                lock (highscoreEntries)
+                {
+                    highscoreEntries.Clear();
+                    highscoreEntries.AddRange(entries);
                 }
 
                 rstream.Close();
@@ -114,13 +123,20 @@ namespace Snakes
             {
                 //just end.
             }
+            finally
+            {
+                // Closing the response closes its stream too.
+                if (wresp != null)
+                    wresp.Close();
+            }
         }
 
         public override void setActive()
         {
             // -1 marks "no answer yet", which draw shows as "Loading...".
             playersCount = playerRank = -1;
-            highscoreEntries.Clear();
+            lock (highscoreEntries)
+                highscoreEntries.Clear();
             // Trial games and the local view never query the service.
             if (TheGame.Get.IsTrial() || showLocal == true)
                 return;
@@ -215,6 +231,7 @@ namespace Snakes
                 }
 
                 float y = tableZeroPos.Y + 40;
+                lock (highscoreEntries)
                 for (int i = 0; i < highscoreEntries.Count; ++i)
                 {
                     string name = highscoreEntries[i].Name;

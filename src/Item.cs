@@ -46,6 +46,7 @@ namespace Snakes
                     {
                         collect(player);
                         collected = true;
+                        break;
                     }
                 }
             }

@@ -79,7 +79,7 @@ namespace Snakes
 
                 // extend the target
                 target = Owner.Position + getOutPosition().toVector2() + Owner.getShootDirection() * 12;
-                Vector2 extendedTarget = Owner.Position + getOutPosition().toVector2() + Owner.getShootDirection() * 8;
+                Vector2 extendedTarget = Owner.Position + getOutPosition().toVector2() + Owner.getShootDirection() * 12;
 
                 foreach (Enemy enemy in TheGame.Get.Level.Enemies)
                 {

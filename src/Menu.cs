@@ -88,11 +88,11 @@ namespace Snakes
 			var backgroundSize = new Vector2(450, 148);
 			drawBackground(spriteBatch, basePos - new Vector2(7, 8), backgroundSize, Color.White);
 			RenderTools.drawTexture2D(spriteBatch, useX ? Menu.xButton : Menu.aButton, basePos, dimensions, Color.White);
-			RenderTools.drawText(spriteBatch, a, basePos + new Vector2(dimensions.X, 16), 1.2f, Color.White);
+			RenderTools.drawText(spriteBatch, a, basePos + new Vector2(dimensions.X, 16), 0.25f, Color.White);
 
 
 			RenderTools.drawTexture2D(spriteBatch, Menu.bButton, basePos + new Vector2(0, dimensions.Y), dimensions, Color.White);
-			RenderTools.drawText(spriteBatch, b, basePos + new Vector2(dimensions.X, 16 + dimensions.Y), 1.2f, Color.White);
+			RenderTools.drawText(spriteBatch, b, basePos + new Vector2(dimensions.X, 16 + dimensions.Y), 0.25f, Color.White);
 
 		}
 

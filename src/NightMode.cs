@@ -186,6 +186,7 @@ namespace Snakes
                         // The banner shows for 7 seconds, and the night cannot end until that time
                         // has run out.
                         showThresholdTimeLeft = 7;
+                        break;
                     }
                 }
 

@@ -521,7 +521,7 @@ namespace Snakes
                 }
                 tryCounter += 1;
             } while ((Store.Get.findItem(weapons[currentWeapon].getWeaponId(), Store.StoreItem.ItemType.Weapon).available == 0) && (tryCounter < 10));
-            if (tryCounter == 10)
+            if (Store.Get.findItem(weapons[currentWeapon].getWeaponId(), Store.StoreItem.ItemType.Weapon).available == 0)
             { // not found
                 currentWeapon = 0; // default
             }

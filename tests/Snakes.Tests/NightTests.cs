@@ -61,13 +61,17 @@ namespace Snakes.Tests
         public void ClearedNightLeadsToTheDayWhoseStartNightStartsTheNextNight()
         {
             fixture.NewGame();
-            fixture.Run(() =>
+            Enemy first = fixture.Run(() =>
             {
                 NightMode.Get.allReleasedNow();
-                foreach (Enemy zombie in Level.Get.Enemies.Where(e => !e.IsDead))
+                Enemy[] living = Level.Get.Enemies.Where(e => !e.IsDead).ToArray();
+                foreach (Enemy zombie in living)
                     zombie.die();
+                return living[0];
             });
             fixture.WaitFor(() => fixture.Game.CurrentMode is DayMode);
+            // The night ends 2.5 s after its last zombie died.
+            Assert.True(fixture.Run(() => first.TimeAfterDeath) > 2);
             fixture.Click(fixture.ScreenSize - new Vector2(75, 35));
             fixture.WaitFor(() => fixture.Game.CurrentMode is NightMode);
             Assert.Equal(2, fixture.Run(() => NightMode.Get.CurrentNight));
