@@ -78,6 +78,7 @@ namespace Snakes
         {
             if (LifeTime > 5.0f)
             {
+                bloodParticle.MarkedForRemove = true;
                 MarkedForRemove = true;
             }
             base.update(time);

@@ -141,9 +141,8 @@ namespace Snakes
             }
 
             // Splits the hue into six 60-degree sectors, where i is the sector and f is the
-            // position inside it. A hue of exactly 360 gives i = 6, which falls into the default
-            // branch.
-            h /= 60;
+            // position inside it. A hue of exactly 360 is taken as 0.
+            h = h % 360 / 60;
 
             int i = (int)Math.Floor(h);
             float f = h - i;
@@ -248,14 +247,14 @@ namespace Snakes
 
         /// <summary>
         /// Result is in [0, divisor) for a positive divisor; for example, -1 with divisor 5 gives
-        /// 4. A negative multiple gives divisor rather than 0, for example -5 gives 5.
+        /// 4, and -5 gives 0.
         /// </summary>
         public static int positiveMod(int value, int divisor)
         {
             if (value >= 0)
                 return value % divisor;
             else
-                return value % divisor + divisor;
+                return (value % divisor + divisor) % divisor;
         }
 
         /// <summary>

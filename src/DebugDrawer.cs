@@ -15,6 +15,7 @@ namespace Snakes
         /// </summary>
         private BasicEffect basicEffect;
         private List<VertexPositionColor> vertexData;
+        private VertexDeclaration vertexDeclaration;
 
         public DebugDrawer( Game game ) : base( game )
         {
@@ -31,7 +32,7 @@ namespace Snakes
             base.Initialize();
 
             basicEffect = new BasicEffect(GraphicsDevice, null);
-            GraphicsDevice.VertexDeclaration = new VertexDeclaration(GraphicsDevice, VertexPositionColor.VertexElements);
+            vertexDeclaration = new VertexDeclaration(GraphicsDevice, VertexPositionColor.VertexElements);
         }
 
         public override void Draw(GameTime gameTime)
@@ -49,6 +50,8 @@ namespace Snakes
             basicEffect.Projection = game.Camera.Projection;
 
             basicEffect.VertexColorEnabled = true;
+            // Other drawing sets its own vertex layout, so the line strip's is set again each time.
+            GraphicsDevice.VertexDeclaration = vertexDeclaration;
             basicEffect.Begin();
             foreach (EffectPass effectPass in basicEffect.CurrentTechnique.Passes)
             {

@@ -405,16 +405,14 @@ namespace Snakes
                 }
                 // update animation
                 float animationTime = time * animationSpeed;
-                // animationSpeed is applied twice, once in animationTime and again here, so the
-                // clip advances at speed squared; at speed 2 a 10 ms step plays 40 ms. The cast to
-                // int truncates, so steps under 1 ms advance nothing.
-                animationPlayer.Update(new TimeSpan(0, 0, 0, 0, (int)(animationTime * 1000 * animationSpeed)), true, Matrix.Identity);
+                // The step is kept in ticks, so no fraction of a millisecond is lost.
+                animationPlayer.Update(TimeSpan.FromTicks((long)(animationTime * TimeSpan.TicksPerSecond)), true, Matrix.Identity);
 
                 if (doBlending)
                 {
                     // The secondary player advances by the same step so both clips stay in step
                     // while they are mixed.
-                    blendAnimationPlayer.Update(new TimeSpan(0, 0, 0, 0, (int)(animationTime * 1000 * animationSpeed)), true, Matrix.Identity);
+                    blendAnimationPlayer.Update(TimeSpan.FromTicks((long)(animationTime * TimeSpan.TicksPerSecond)), true, Matrix.Identity);
                 }
 
             }
@@ -845,10 +843,6 @@ namespace Snakes
 
             AnimationClip clip = skinningData.AnimationClips["AnimationSet0"];
 
-            currentAnimation = name;
-
-            // currentAnimation has already been set to name here, so this branch runs only for a
-            // null name, and then animations[name] throws.
             if (currentAnimation == null)
             {
                 // no blending if not started animation yet
@@ -863,6 +857,7 @@ namespace Snakes
                 blendAnimationPlayer.Update(new TimeSpan(), true, Matrix.Identity);
                 doBlending = true;
             }
+            currentAnimation = name;
             blendDone = 0;
             blendTime = time;
         }
@@ -965,6 +960,10 @@ namespace Snakes
 
                 bonesAnimations[i] = bonesAnimations[i] * ragdollTransform;
             }
+
+            // blend the ragdoll pose with the saved animated pose
+            for (int i = 0; i < bonesAnimations.Length; i++)
+                bonesAnimations[i] = Matrix.Lerp(bonesAnimationsCopy[i], bonesAnimations[i], blend);
 
             Vector3 ragdollPosition = Ragdoll.limbs[0].PhysicsBody.Transform.Position;
 

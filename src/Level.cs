@@ -158,9 +158,8 @@ namespace Snakes
 			possibleCollisionSearchID++;
 			float dist = Vector2.Distance(startPoint, endPoint);
 
-			// A zero-length segment gives steps = 0, and a / steps is then 0 / 0 = NaN; the (int)
-			// cast of NaN does not yield a dependable cell.
-			int steps = (int)Math.Ceiling(dist);
+			// At least one step, so a zero-length segment samples its point instead of 0 / 0.
+			int steps = Math.Max(1, (int)Math.Ceiling(dist));
 
 			for (int a = 0; a <= steps; a++)
 			{

@@ -193,9 +193,8 @@ namespace Snakes
             // BlendZeroTime.
             Size = 0.6f + lifeTime / blendZeroTime * 0.6f * BaseSize;
 
-            // Slows horizontal drift by 0.65 per second; nothing stops it at zero, so the drift
-            // can reverse direction.
-            MovementVector -= new Vector3(0.65f * time * Math.Sign(MovementVector.X), 0, 0);
+            // Slows horizontal drift by 0.65 per second until it stops at zero.
+            MovementVector -= new Vector3(Math.Min(0.65f * time, Math.Abs(MovementVector.X)) * Math.Sign(MovementVector.X), 0, 0);
 
         }
     }
@@ -219,10 +218,9 @@ namespace Snakes
         {
             base.construct();
             BaseSize = 3f;
-            BlendOneTime = 0.5f;
-            // Recycled explosions get 0.5/2 fade times, but new ones get 0.3/1.5 from the
-            // constructor, so pooled and fresh particles fade differently.
-            BlendZeroTime = 2;
+            // The same fade times as a new explosion particle gets from the constructor.
+            BlendOneTime = 0.3f;
+            BlendZeroTime = 1.5f;
         }
 
         public ExplosionParticle()

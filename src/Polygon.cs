@@ -309,12 +309,12 @@ namespace Snakes
                 }
             }
             // offset points from B to A, so after this flip the returned vector moves A away from
-            // B.
+            // B; minDepth is negative, so it is negated to give the overlap's length.
             if (Vector2.Dot(escapeDir, offset) < 0) // force normal to face polygon A
             {
                 escapeDir = -escapeDir;
             }
-            return escapeDir * minDepth;
+            return escapeDir * -minDepth;
         }
         public static List<Vector2> polygonListsCollision(List<Polygon> listA, List<Polygon> listB)
         {

@@ -178,18 +178,18 @@ namespace Snakes
             /// these set values don't change and get called very often, so they are only set
             /// when another RenderStateSetter was last
 
+            // Cleanup at the end resets depth writes, alpha test and blending, so these three are
+            // set on every call.
             renderState.AlphaBlendEnable = true;
-            // Cleanup at the end resets depth writes, alpha test and blending, so skipping these
-            // on repeat calls still relies on them being re-set.
+            renderState.AlphaTestEnable = true;
+            renderState.DepthBufferWriteEnable = false;
             if (lastRenderStateSetter != RenderStateSetter.RenderTools)
             {
                 renderState.AlphaBlendOperation = BlendFunction.Add;
                 renderState.SourceBlend = Blend.SourceAlpha;
-                renderState.AlphaTestEnable = true;
                 renderState.AlphaFunction = CompareFunction.Greater;
                 renderState.ReferenceAlpha = 0;
                 renderState.DepthBufferEnable = true;
-                renderState.DepthBufferWriteEnable = false;
             }
 
             /// these change often

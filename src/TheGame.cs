@@ -256,6 +256,12 @@ namespace Snakes
                 graphics = new GraphicsDeviceManager( this );
                 graphics.SynchronizeWithVerticalRetrace = true;
 
+                // A saved index past the current list (another monitor or driver) counts as none.
+                if( displayModeIndex >= displayModes.Count )
+                {
+                    displayModeIndex = -1;
+                }
+
                 // Finds the desktop's current mode. If several entries match, the last one wins.
                 if( displayModeIndex == -1 )
                 {
@@ -436,6 +442,15 @@ namespace Snakes
         {
             DisplayMode mode = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode;
 
+            // Run again, it first releases what the last run made.
+            if( spriteBatch != null )
+            {
+                motionBlurTexture.Dispose();
+                shadowMapRenderTarget.Dispose();
+                shadowMapDepthStencilBuffer.Dispose();
+                spriteBatch.Dispose();
+            }
+
             graphics.ApplyChanges();
             screenViewport = graphics.GraphicsDevice.Viewport;
 
@@ -536,6 +551,11 @@ namespace Snakes
                 RenderTools.loadContent();
                 Profiler.nextFrame();
                 Menu.loadContent();
+
+                // The ground plane is added here, on the game's thread, since Update and Draw go
+                // through the components while the loading thread runs.
+                Snakes.PhysicObjects.PlaneObject plane = new Snakes.PhysicObjects.PlaneObject( this, null, 0 );
+                Components.Add( plane );
 
                 // Loading continues on a separate thread, and the loading screen draws meanwhile.
                 // Progress is counted in loadingProgress: this method adds 1 and doLoading adds
@@ -680,8 +700,6 @@ namespace Snakes
                 lastGarbageCollection = 0;
                 lastGarbageCollection += lastGarbageCollection;
 
-                Snakes.PhysicObjects.PlaneObject plane = new Snakes.PhysicObjects.PlaneObject( this, null, 0 );
-                Components.Add( plane );
                 Snakes.PhysicObjects.RagdollObject.loadContent();
 
                 loadingProgress++;
@@ -714,17 +732,17 @@ namespace Snakes
 
         /// <summary>
         /// File format: eight integers in invariant culture, each followed by a space. The order
-        /// must match LoadStateFromFile. Any failure is swallowed and leaves the previous file
-        /// state.
+        /// must match LoadStateFromFile. Any failure is swallowed; the file is closed in any case,
+        /// so later loads and saves can open it.
         /// </summary>
         public void SaveStateToFile()
         {
-
+            IsolatedStorageFileStream stream = null;
             try
             {
                 IsolatedStorageFile storeFile = IsolatedStorageFile.GetStore( IsolatedStorageScope.User | IsolatedStorageScope.Assembly | IsolatedStorageScope.Domain, null, null ); // Obtain the virtual store for the application
 
-                IsolatedStorageFileStream stream = new IsolatedStorageFileStream( "savegame", FileMode.Create, storeFile );
+                stream = new IsolatedStorageFileStream( "savegame", FileMode.Create, storeFile );
 
                 StreamWriter writer = new StreamWriter( stream );
 
@@ -746,6 +764,11 @@ namespace Snakes
                 stream.Close();
             }
             catch( Exception ) { }
+            finally
+            {
+                if( stream != null )
+                    stream.Close();
+            }
         }
         /// <summary>
         /// Reads one space-terminated integer and removes it from aString. For example, "3 0 12 "
@@ -786,7 +809,11 @@ namespace Snakes
 
                 stream.Close();
 
-                displayModeIndex = readInt( ref input );
+                int savedDisplayModeIndex = readInt( ref input );
+                // The constructor's read comes before the mode list is built and checks the index
+                // itself; a later read keeps the current mode if the saved one is past the list.
+                if( displayModes == null || savedDisplayModeIndex < displayModes.Count )
+                    displayModeIndex = savedDisplayModeIndex;
 
                 windowed = readInt( ref input ) == 1;
 

@@ -1,3 +1,4 @@
+using JigLibX.Math;
 using JigLibX.Physics;
 using JigLibX.Collision;
 using JigLibX.Geometry;
@@ -25,10 +26,12 @@ namespace Snakes.PhysicObjects
                                   new MaterialProperties(0.2f, 0.7f, 0.6f));
 
             body.CollisionSkin = collision;
-            SetMass(1.0f);
+            Vector3 com = SetMass(1.0f);
 
             // Starts 10 units up so the body falls at simulation start.
             body.MoveTo(Vector3.Up * 10, Matrix.Identity);
+            // Shifting the skin by minus the centre of mass keeps the body turning about it.
+            collision.ApplyLocalTransform(new Transform(-com, Matrix.Identity));
             body.EnableBody();
         }
 

@@ -76,5 +76,17 @@ namespace Snakes.Tests
             fixture.WaitFor(() => fixture.Game.CurrentMode is NightMode);
             Assert.Equal(2, fixture.Run(() => NightMode.Get.CurrentNight));
         }
+
+        [Fact]
+        public void ThePossibleCollisionsAtAStillPointHoldTheCharacterStandingThere()
+        {
+            fixture.NewGame();
+            fixture.WaitFor(() => NightMode.Get.nightDurationTime > 0.5f);
+            Assert.True(fixture.Run(() =>
+            {
+                Player player = fixture.Game.Players[0];
+                return Level.Get.getPossibleCollisions(player.Position, player.Position).Contains(player);
+            }));
+        }
     }
 }

@@ -5,7 +5,8 @@ using Xunit;
 
 /// <summary>
 /// Polygon.movingPointCollision: the swept test bullets (ShootingWeapon), the laser (Laser) and
-/// moving-point objects (GameObject) use to hit a character's collider.
+/// moving-point objects (GameObject) use to hit a character's collider; and Polygon.collision, the
+/// push that separates two overlapping polygons.
 /// </summary>
 public class PolygonTests
 {
@@ -56,5 +57,17 @@ public class PolygonTests
 
         Assert.True(hit);
         Assert.Equal(4.5f, point.X, 4);
+    }
+
+    [Fact]
+    public void CollisionPushesTheFirstPolygonOutOfTheSecond()
+    {
+        Polygon a = Diamond(new Vector2(1.5f, 0.2f)), b = Diamond(Vector2.Zero);
+
+        Vector2 push = Polygon.collision(a, b);
+
+        Assert.True(push.X > 0);
+        a.Position += push * 1.01f;
+        Assert.Equal(Vector2.Zero, Polygon.collision(a, b));
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Snakes.PhysicObjects;
 using Xunit;
@@ -81,6 +82,35 @@ namespace Snakes.Tests
                         ragdoll.release();
                 }
             });
+        }
+    
+        [Fact]
+        public void APartialBlendMixesTheRagdollPoseIntoTheAnimatedPose()
+        {
+            Matrix[] animated = null, ragdolled = null, blended = null;
+            runPaused(() =>
+            {
+                Enemy zombie = new Enemy(Enemy.EnemyType.Default);
+                Matrix[] bones = (Matrix[])typeof(DrawableObject).GetField("bonesAnimations", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(zombie);
+                zombie.Ragdoll = RagdollObject.getOne(Matrix.CreateRotationZ(MathHelper.PiOver2));
+                try
+                {
+                    animated = (Matrix[])bones.Clone();
+                    zombie.copyFromRagdoll(1);
+                    ragdolled = (Matrix[])bones.Clone();
+                    animated.CopyTo(bones, 0);
+                    zombie.copyFromRagdoll(0.3f);
+                    blended = (Matrix[])bones.Clone();
+                }
+                finally
+                {
+                    zombie.Ragdoll.release();
+                }
+            });
+
+            Assert.NotEqual(animated, ragdolled);
+            for (int i = 0; i < blended.Length; i++)
+                Assert.Equal(Matrix.Lerp(animated[i], ragdolled[i], 0.3f), blended[i]);
         }
     }
 }

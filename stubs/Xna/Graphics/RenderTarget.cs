@@ -1,5 +1,6 @@
 // Stand-in for XNA Framework 3.1's RenderTarget, RenderTarget2D and DepthStencilBuffer, not the originals:
 // a render target is a bitmap that SpriteBatch and Clear draw on while it is set on the device.
+using System;
 using System.Drawing;
 
 namespace Microsoft.Xna.Framework.Graphics
@@ -33,7 +34,7 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public class DepthStencilBuffer
+    public class DepthStencilBuffer : IDisposable
     {
         public DepthStencilBuffer(GraphicsDevice graphicsDevice, int width, int height, DepthFormat format,
             MultiSampleType multiSampleType, int multiSampleQuality)
@@ -42,5 +43,7 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         public DepthFormat Format { get; private set; }
+
+        public void Dispose() { }
     }
 }
