@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Snakes.PhysicObjects;
 using Xunit;
@@ -91,7 +90,7 @@ namespace Snakes.Tests
             runPaused(() =>
             {
                 Enemy zombie = new Enemy(Enemy.EnemyType.Default);
-                Matrix[] bones = (Matrix[])typeof(DrawableObject).GetField("bonesAnimations", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(zombie);
+                Matrix[] bones = (Matrix[])GameFixture.Field(zombie, "bonesAnimations");
                 zombie.Ragdoll = RagdollObject.getOne(Matrix.CreateRotationZ(MathHelper.PiOver2));
                 try
                 {
