@@ -183,7 +183,7 @@ namespace Snakes
         {
             Store.StoreItem item = Store.Get.Items[index];
 
-            if (ammo && item.id == 11)
+            if (ammo && item.id == Weapon.Pistol)
                 return false;
             if (!ammo && item.itemType != Store.StoreItem.ItemType.Weapon && Level.Get.ObstacleGhost != null)
                 return false;
@@ -247,7 +247,7 @@ namespace Snakes
                 RenderTools.drawTextLine(spriteBatch, rowPos + ownedColumn, ammoColumn - ownedColumn, false, "Owned: " + item.available,
                     Menu.fontColor, 0.22f);
 
-                if (item.id != 11)
+                if (item.id != Weapon.Pistol)
                 {
                     string ammoPrice = "Ammo $" + formatPrice(store.getItemPrice(i, true)) + (item.isAmmoSale ? " Sale!" : "");
 

@@ -41,15 +41,15 @@ namespace Snakes
                 // then flagged dead and parked at a fixed position, so nothing is controlled.
                 TheGame.Get.Players[i] = new Player();
                 TheGame.Get.Players[i].Controller = new Controller();
-                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(11));
-                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(14));
-                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(7));
-                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(3));
-                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(5));
-                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(8));
-                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(6));
-                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(9));
-                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(4));
+                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(Weapon.Pistol));
+                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(Weapon.Uzi));
+                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(Weapon.Shotgun));
+                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(Weapon.Flamethrower));
+                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(Weapon.Minigun));
+                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(Weapon.SniperRifle));
+                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(Weapon.RocketLauncher));
+                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(Weapon.TeslaCoil));
+                TheGame.Get.Players[i].addWeapon(Weapon.createWeaponById(Weapon.Laser));
                 TheGame.Get.Players[i].IsDead = true;
                 TheGame.Get.Players[i].Controller = new Controller();
                 TheGame.Get.Players[i].MarkedForRemove = true;

@@ -187,7 +187,7 @@ namespace Snakes
             bool anyPurchased = false;
             foreach (Store.StoreItem item in Store.Get.Items)
             {
-                if (item.itemType == Store.StoreItem.ItemType.Weapon && item.id != 11 && item.wasPurchased)
+                if (item.itemType == Store.StoreItem.ItemType.Weapon && item.id != Weapon.Pistol && item.wasPurchased)
                     anyPurchased = true;
             }
 
@@ -211,7 +211,7 @@ namespace Snakes
                 // until it hits a purchased weapon that is not id 11.
                 chosenIndex = (int)Math.Min(Store.Get.Items.Count - 1, Extensions.randomFloat(TheGame.Random) * Store.Get.Items.Count);
                 weapon = Store.Get.Items[chosenIndex];
-            } while (weapon.itemType != Store.StoreItem.ItemType.Weapon || !weapon.wasPurchased || weapon.id == 11);
+            } while (weapon.itemType != Store.StoreItem.ItemType.Weapon || !weapon.wasPurchased || weapon.id == Weapon.Pistol);
 
             // Integer division. For example, r = 0.5 and ammoPrice 20 give 650 / 20 = 32 rounds.
             int count = (500 + (int)(300f * Extensions.randomFloat(TheGame.Random))) / weapon.ammoPrice;

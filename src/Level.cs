@@ -30,7 +30,7 @@ namespace Snakes
 		private int collisionGridColumns;
 		private int collisionGridRows;
 		private static ParticleManager particleManager = new ParticleManager();
-		private PointLight[] lights = new PointLight[8];
+		private PointLight[] lights = new PointLight[DrawableObject.MaxPointLights];
 
 		private List<GameObject> possibleCollisionsList = new List<GameObject>();
 		public List<Obstacle> Obstacles

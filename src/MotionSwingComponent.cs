@@ -141,7 +141,7 @@ namespace Snakes
 
                         // Step 0 reads the newest quad and moves it least; older quads are moved
                         // further back along the owner's motion.
-                        int readIndex = offset + (updateSteps - 1 - step) * 6 + p;
+                        int readIndex = offset + (updateSteps - 1 - step) * points + p;
                         VertexPositionColorTexture vertex = swingVertices[readIndex];
                         vertex.Position += ((float)(step + skip) / updateSteps) * -velocity;
                         // Shifts that reach the full motion are not written back.

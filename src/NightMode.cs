@@ -110,7 +110,7 @@ namespace Snakes
         {
             foreach (Store.StoreItem item in Store.Get.Items)
             {
-                if (item.itemType == Store.StoreItem.ItemType.Weapon && item.id != 11 && item.wasPurchased)
+                if (item.itemType == Store.StoreItem.ItemType.Weapon && item.id != Weapon.Pistol && item.wasPurchased)
                     return true;
             }
 

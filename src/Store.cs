@@ -175,56 +175,56 @@ namespace Snakes
                 {
                     // Weapon 11 has free ammo, is already owned once and is shown with infinite
                     // ammo by getAmmoString.
-                    item.id = 11;
+                    item.id = Weapon.Pistol;
                     item.price = 100;
                     item.ammoPrice = 0;
                     item.available = 1;
                 }
                 if (i == 1)
                 {
-                    item.id = 14;
+                    item.id = Weapon.Uzi;
                     item.price = 600;
                     item.ammoPrice = 80;
                 }
                 if (i == 2)
                 {
-                    item.id = 7;
+                    item.id = Weapon.Shotgun;
                     item.price = 1700;
                     item.ammoPrice = 40;
                 }
                 if (i == 3)
                 {
-                    item.id = 3;
+                    item.id = Weapon.Flamethrower;
                     item.price = 6000;
                     item.ammoPrice = 80;
                 }
                 if (i == 4)
                 {
-                    item.id = 5;
+                    item.id = Weapon.Minigun;
                     item.price = 7000;
                     item.ammoPrice = 80;
                 }
                 if (i == 5)
                 {
-                    item.id = 8;
+                    item.id = Weapon.SniperRifle;
                     item.price = 8000;
                     item.ammoPrice = 40;
                 }
                 if (i == 6)
                 {
-                    item.id = 6;
+                    item.id = Weapon.RocketLauncher;
                     item.price = 10000;
                     item.ammoPrice = 200;
                 }
                 if (i == 7)
                 {
-                    item.id = 9;
+                    item.id = Weapon.TeslaCoil;
                     item.price = 20000;
                     item.ammoPrice = 40;
                 }
                 if (i == 8)
                 {
-                    item.id = 4;
+                    item.id = Weapon.Laser;
                     item.price = 26000;
                     item.ammoPrice = 40;
                 }
@@ -362,7 +362,7 @@ namespace Snakes
             amount = "Ammo left: ";
             {
                 // Id 11 is the weapon with free ammo, so no count is shown for it.
-                if (currentItem.id != 11)
+                if (currentItem.id != Weapon.Pistol)
                 {
                     amount += currentItem.availableAmmo;
                 }
@@ -392,7 +392,7 @@ namespace Snakes
             }
 
             // heh, make sure machine gun ammo is never cheap...
-            findItem(11, StoreItem.ItemType.Weapon).isAmmoSale = false;
+            findItem(Weapon.Pistol, StoreItem.ItemType.Weapon).isAmmoSale = false;
         }
 
         /// <summary>

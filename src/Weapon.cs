@@ -177,14 +177,14 @@ namespace Snakes
             weaponsDescriptions = new List<WeaponDescription>();
 
             weaponsDescriptions.Add(new WeaponDescription("Dynamite", 2, Type.Primary));
-            weaponsDescriptions.Add(new WeaponDescription("Flame\nThrower", 3, Type.Primary));
-            weaponsDescriptions.Add(new WeaponDescription("Laser", 4, Type.Primary));
-            weaponsDescriptions.Add(new WeaponDescription("Minigun", 5, Type.Primary));
+            weaponsDescriptions.Add(new WeaponDescription("Flame\nThrower", Flamethrower, Type.Primary));
+            weaponsDescriptions.Add(new WeaponDescription("Laser", Laser, Type.Primary));
+            weaponsDescriptions.Add(new WeaponDescription("Minigun", Minigun, Type.Primary));
             weaponsDescriptions.Add(new WeaponDescription("Grenade", 1, Type.Primary));
-            weaponsDescriptions.Add(new WeaponDescription("Rocket\nLauncher", 6, Type.Primary));
-            weaponsDescriptions.Add(new WeaponDescription("Shotgun", 7, Type.Primary));
-            weaponsDescriptions.Add(new WeaponDescription("Sniper\nRifle", 8, Type.Primary));
-            weaponsDescriptions.Add(new WeaponDescription("Tesla\nCoil", 9, Type.Primary));
+            weaponsDescriptions.Add(new WeaponDescription("Rocket\nLauncher", RocketLauncher, Type.Primary));
+            weaponsDescriptions.Add(new WeaponDescription("Shotgun", Shotgun, Type.Primary));
+            weaponsDescriptions.Add(new WeaponDescription("Sniper\nRifle", SniperRifle, Type.Primary));
+            weaponsDescriptions.Add(new WeaponDescription("Tesla\nCoil", TeslaCoil, Type.Primary));
 
 
             weaponsDescriptions.Add(new WeaponDescription("Crossbow", 10, Type.Secondary));

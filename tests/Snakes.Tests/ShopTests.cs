@@ -87,7 +87,7 @@ namespace Snakes.Tests
             fixture.Click(row(UziIndex));
             fixture.Click(mount(UziIndex));
 
-            Assert.Equal(14, fixture.Run(() => Level.Get.getTurret().getWeapon().getWeaponId()));
+            Assert.Equal(Weapon.Uzi, fixture.Run(() => Level.Get.getTurret().getWeapon().getWeaponId()));
             Assert.Equal(0, fixture.Run(() => Store.Get.Items[UziIndex].available));
         }
 
