@@ -120,14 +120,13 @@ namespace Snakes
 			}
             
 			Vector2	tooltipPos = new Vector2(10, RenderTools.CurrentViewportSize.Y) - new Vector2(0, 150);
-			Vector2	tooltipSizeTemp = Frame.tooltipSize;
 
             drawLogo(spriteBatch);
             
             // tooltipLines has one entry per option, added together in addOption, so activeOption
             // indexes it.
             if (activeOption != -1)	{
-				RenderTools.drawTextLines (spriteBatch, tooltipPos, tooltipSizeTemp, true, tooltipLines[activeOption], Menu.fontColor, 0.24f);
+				RenderTools.drawTextLines (spriteBatch, tooltipPos, Frame.tooltipSize, true, tooltipLines[activeOption], Menu.fontColor, 0.24f);
             }
 			
 			spriteBatch.End ();

@@ -154,33 +154,33 @@ namespace Snakes
             {
                 case 0:
                     rgb.X = v;
-                    rgb.Y = (float)t;
-                    rgb.Z = (float)p;
+                    rgb.Y = t;
+                    rgb.Z = p;
                     break;
                 case 1:
-                    rgb.X = (float)q;
+                    rgb.X = q;
                     rgb.Y = v;
-                    rgb.Z = (float)p;
+                    rgb.Z = p;
                     break;
                 case 2:
-                    rgb.X = (float)p;
+                    rgb.X = p;
                     rgb.Y = v;
-                    rgb.Z = (float)t;
+                    rgb.Z = t;
                     break;
                 case 3:
-                    rgb.X = (float)p;
-                    rgb.Y = (float)q;
+                    rgb.X = p;
+                    rgb.Y = q;
                     rgb.Z = v;
                     break;
                 case 4:
-                    rgb.X = (float)t;
-                    rgb.Y = (float)p;
+                    rgb.X = t;
+                    rgb.Y = p;
                     rgb.Z = v;
                     break;
                 default:
                     rgb.X = v;
-                    rgb.Y = (float)p;
-                    rgb.Z = (float)q;
+                    rgb.Y = p;
+                    rgb.Z = q;
                     break;
             }
 

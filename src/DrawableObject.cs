@@ -496,9 +496,6 @@ namespace Snakes
                 return;
             }
 
-            // p4 is computed but not used further down in this method.
-            Vector4 p4 = Position.toVector3(1.0f).toVector4();
-
             {
                 Viewport viewport = TheGame.Get.GraphicsDevice.Viewport;
 
@@ -602,8 +599,6 @@ namespace Snakes
                 // set effect values
                 foreach (Effect effect in mesh.Effects)
                 {
-                    Effect currentEffect = effect;
-
                     // skinned model
                     if (animationPlayer != null)
                     {
@@ -643,11 +638,11 @@ namespace Snakes
                             pLightView.SetValue(drawParameters.lightViewMatrix);
                             pLightProjection.SetValue(drawParameters.lightProjectionMatrix);
                         }
-                        currentEffect.CurrentTechnique = currentEffect.Techniques["ShadowMap"];
+                        effect.CurrentTechnique = effect.Techniques["ShadowMap"];
                     }
                     else
                     {
-                        currentEffect.CurrentTechnique = currentEffect.Techniques["SkinnedModelTechnique"];
+                        effect.CurrentTechnique = effect.Techniques["SkinnedModelTechnique"];
 
                         if (isFirstDraw || displayChanged)
                         {

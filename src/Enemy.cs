@@ -533,8 +533,6 @@ namespace Snakes
         }
         public override void draw(DrawParameters drawParameters)
         {
-            Matrix worldMatrix = Matrix.Identity;
-
             DrawParameters newDP = drawParameters;
             drawParameters.lightningEnabled = true;
             Profiler.start("Enemy.draw()");

@@ -544,9 +544,9 @@ namespace Snakes
                     // After night 10, toughness and damage grow by 20% and speed by 10% each
                     // night, rounded up to one decimal. Toughness 2.2 becomes ceil(26.4)/10 = 2.7.
                     // Release timing and start delay stay as they were on the previous night.
-                    currentToughness = (float)Math.Ceiling((double)(currentToughness * 1.2f * 10)) / 10;
-                    currentDamage = (float)Math.Ceiling((double)(currentDamage * 1.2f * 10)) / 10;
-                    currentSpeed = (float)Math.Ceiling((double)(currentSpeed * 1.1f * 10)) / 10;
+                    currentToughness = (float)Math.Ceiling(currentToughness * 1.2f * 10) / 10;
+                    currentDamage = (float)Math.Ceiling(currentDamage * 1.2f * 10) / 10;
+                    currentSpeed = (float)Math.Ceiling(currentSpeed * 1.1f * 10) / 10;
                     totalEnemiesToRelease = 80;
                     extraSpeedChance += 0.005f;
                     break;
@@ -588,8 +588,6 @@ namespace Snakes
             TheGame.Get.Players[0].blendToAnimation("pistol", 0.01f, false);
             TheGame.Get.Players[0].changeWeapon(1);
             setupForCurrentLevel();
-
-            TheGame game = TheGame.Get;
 
             TheGame.Get.setCurrentMenu(null);
             TheGame.Get.GameUI.Enabled = true;

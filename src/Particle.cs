@@ -304,8 +304,7 @@ namespace Snakes
                 TheGame.Random.NextDouble();
                 // Velocity points outward along the random spawn offset, so particles spread away
                 // from the centre.
-                var mv = TheGame.Random.randomFloat() * 5 * (part.Position - position);
-                part.MovementVector = mv;
+                part.MovementVector = TheGame.Random.randomFloat() * 5 * (part.Position - position);
             }
         }
         /// <summary>

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Threading;
 
 namespace Snakes	{
 	public class Profiler
@@ -77,8 +76,6 @@ namespace Snakes	{
 		/// Every thread shares profiler 0.
 		/// </summary>
 		private static Profiler	GetProfiler()	{
-			var thread = Thread.CurrentThread;
-
 			return profilers[0];
 		}
 

@@ -518,8 +518,7 @@ namespace Snakes
                 // works against the shot.
                 if (MovementVector.Length() < speed * 0.5f)
                     MovementVector *= speed * 0.5f / MovementVector.Length();
-                Level lev = TheGame.Get.Level;
-                lev.addGameObject(this);
+                TheGame.Get.Level.addGameObject(this);
             }
 
             public override void onGameObjectCollision(GameObject gameObject, List<Vector2> collisionResults)

@@ -460,7 +460,6 @@ namespace Snakes
             int shadowMapBackbufferWidth = 1024;
             int shadowMapBackbufferHeight = 1024;
 
-            PresentationParameters pp = base.GraphicsDevice.PresentationParameters;
             if( IsXbox )
             {
                 shadowMapBackbufferWidth = 2048;
@@ -891,8 +890,6 @@ namespace Snakes
                     Profiler.start( "SnakesGame.Update" );
                     this.time += time;
                     this.previousTimeDelta = time;
-                    Microsoft.Xna.Framework.Input.KeyboardState keyboardState =
-                        Keyboard.GetState();
 
                     this.AnyController.update();
 
