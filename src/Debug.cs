@@ -7,7 +7,7 @@ namespace Snakes
     class Debug
     {
         /// <summary>
-        /// Flags and values for inspection while debugging; not used in the shown code.
+        /// Flags and values for inspection while debugging.
         /// </summary>
         public static bool drawSafeArea = false;
         public static int perUpdateCounter = 0;

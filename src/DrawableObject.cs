@@ -318,19 +318,19 @@ namespace Snakes
             meshesNoLight = new bool[model.Bones.Count];
             bool anyNoDraw = false;
             bool anyNoLight = false;
-            for (int i2 = 0; i2 < model.Meshes.Count; i2++)
+            for (int i = 0; i < model.Meshes.Count; i++)
             {
-                meshesNoDraw[i2] = meshesNoLight[i2] = false;
-                ModelMesh mesh2 = model.Meshes[i2];
-                if (mesh2.ParentBone.Parent.Name.StartsWith("COL") || mesh2.ParentBone.Parent.Name.StartsWith("OUT") || mesh2.ParentBone.Parent.Name.StartsWith("NAV"))
+                meshesNoDraw[i] = meshesNoLight[i] = false;
+                ModelMesh mesh = model.Meshes[i];
+                if (mesh.ParentBone.Parent.Name.StartsWith("COL") || mesh.ParentBone.Parent.Name.StartsWith("OUT") || mesh.ParentBone.Parent.Name.StartsWith("NAV"))
                 {
-                    meshesNoDraw[i2] = true;
+                    meshesNoDraw[i] = true;
                     anyNoDraw = true;
                 }
 
-                if (mesh2.ParentBone.Parent.Name.IndexOf("NO_LIGHT") != -1 || mesh2.ParentBone.Name.IndexOf("NO_LIGHT") != -1)
+                if (mesh.ParentBone.Parent.Name.IndexOf("NO_LIGHT") != -1 || mesh.ParentBone.Name.IndexOf("NO_LIGHT") != -1)
                 {
-                    meshesNoLight[i2] = true;
+                    meshesNoLight[i] = true;
                     anyNoLight = true;
                 }
             }

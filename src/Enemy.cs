@@ -226,12 +226,12 @@ namespace Snakes
                     if (lastHitStrikeForce == Vector3.Zero)
                         lastHitStrikeForce = new Vector3(0.001f);
 
-                    float lenplease = lastHitStrikeForce.Length();
+                    float strikeLength = lastHitStrikeForce.Length();
                     lastHitStrikeForce.Normalize();
                     // Caps the strike length at 5. A hit of length 20 then launches the limb with
                     // (5 × dir + last movement) × 10.
-                    lenplease = MathHelper.Clamp(lenplease, 0, 5);
-                    lastHitStrikeForce *= lenplease;
+                    strikeLength = MathHelper.Clamp(strikeLength, 0, 5);
+                    lastHitStrikeForce *= strikeLength;
                     // Limb 0 is pushed half the time. Otherwise limb 6 or limb 7 is pushed with
                     // equal odds.
                     int i = 0;

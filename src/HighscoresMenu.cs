@@ -42,7 +42,7 @@ namespace Snakes
         int playersCount = 0;
 
         /// <summary>
-        /// Never read or written in the shown code.
+        /// Never read or written.
         /// </summary>
         float timeWaitingForResponse;
 
@@ -53,8 +53,8 @@ namespace Snakes
         public static string asciiOnly(string str)
         {
            StringBuilder strConverted = new StringBuilder (str.Length);
-           for (int tmp1 = 0; tmp1 < str.Length; tmp1++)
-             if (str[tmp1] < 127) strConverted.Append (str[tmp1]);
+           for (int i = 0; i < str.Length; i++)
+             if (str[i] < 127) strConverted.Append (str[i]);
 
            return (strConverted.ToString());
         }

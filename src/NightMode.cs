@@ -773,30 +773,30 @@ namespace Snakes
 
             Vector2 rightPos = new Vector2(RenderTools.CurrentViewportSize.X, 0)
                 + new Vector2(-10, 10);
-            string positionStr = formatScore(Store.Get.Score);
+            string scoreStr = formatScore(Store.Get.Score);
 
-            positionStr = "Score: " + positionStr;
+            scoreStr = "Score: " + scoreStr;
             Color boxColor = new Color(0.1f, 0.1f, 0.1f, 1f);
 
             {
-                Vector2 textSize = GameUI.MainFont.MeasureString(positionStr) * 0.36f;
+                Vector2 textSize = GameUI.MainFont.MeasureString(scoreStr) * 0.36f;
                 Menu.drawBackground(spriteBatch, rightPos - new Vector2(textSize.X, 0)
                     - new Vector2(50, -2), textSize + new Vector2(100, -10), boxColor);
                 RenderTools.drawTextLine(spriteBatch, rightPos - new Vector2(textSize.X, 0),
-                    textSize, true, positionStr,
+                    textSize, true, scoreStr,
                     new Color(Menu.fontColor, 1f), 0.36f);
             }
             {
                 Vector2 rightPos2 = rightPos + new Vector2(0, 55);
-                string killedStr = "Cash: $" + DayMode.formatPrice(Store.Get.Cash);
+                string cashStr = "Cash: $" + DayMode.formatPrice(Store.Get.Cash);
 
-                killedStr = RenderTools.makeStringSafe(killedStr, GameUI.MainFont);
+                cashStr = RenderTools.makeStringSafe(cashStr, GameUI.MainFont);
 
-                Vector2 textSize = GameUI.MainFont.MeasureString(killedStr) * 0.22f;
+                Vector2 textSize = GameUI.MainFont.MeasureString(cashStr) * 0.22f;
                 Menu.drawBackground(spriteBatch, rightPos2 - new Vector2(textSize.X, 0) - new Vector2(30, 0),
                     textSize + new Vector2(60, 0), boxColor);
                 RenderTools.drawTextLine(spriteBatch, rightPos2 - new Vector2(textSize.X, 0), textSize,
-                    true, killedStr,
+                    true, cashStr,
                     new Color(Menu.fontColor, 1f), 0.22f);
             }
 

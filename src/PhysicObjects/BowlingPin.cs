@@ -26,19 +26,19 @@ namespace Snakes.PhysicObjects
 
             // Create primitives that represents the object, these are used for collision detection
 
-            Primitive primitive = new JigLibX.Geometry.Capsule(Vector3.Zero, Matrix.Identity, 0.1f, 1.3f);
+            Primitive capsule = new JigLibX.Geometry.Capsule(Vector3.Zero, Matrix.Identity, 0.1f, 1.3f);
             // The corner at -0.1 with size 0.2 centres this box on the origin.
-            Primitive primitive2 = new JigLibX.Geometry.Box(new Vector3(-0.1f, -0.1f, -0.1f), Matrix.Identity, Vector3.One * 0.2f);
+            Primitive box = new JigLibX.Geometry.Box(new Vector3(-0.1f, -0.1f, -0.1f), Matrix.Identity, Vector3.One * 0.2f);
             // The sphere sits 0.3 along z, so the collision shape is not symmetric about the
             // origin.
-            Primitive primitive3 = new JigLibX.Geometry.Sphere(new Vector3(0, 0, 0.3f), 0.3f);
+            Primitive sphere = new JigLibX.Geometry.Sphere(new Vector3(0, 0, 0.3f), 0.3f);
 
             MaterialProperties material = new MaterialProperties(0.1f, 0.5f, 0.5f);
 
             // Add primitives to the collision skin
-            collision.AddPrimitive(primitive, material);
-            collision.AddPrimitive(primitive2, material);
-            collision.AddPrimitive(primitive3, material);
+            collision.AddPrimitive(capsule, material);
+            collision.AddPrimitive(box, material);
+            collision.AddPrimitive(sphere, material);
 
             // Add the collision skin to the body to make a rigid body
             body.CollisionSkin = collision;
