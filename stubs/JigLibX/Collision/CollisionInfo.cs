@@ -1,4 +1,4 @@
-// Stand-in for JigLibX's CollisionInfo and CollisionSkinInfo, not the originals: no contact is ever
+// Stand-in for JigLibX's CollisionInfo and CollDetectInfo, not the originals: no contact is ever
 // recorded, so none is made.
 using Microsoft.Xna.Framework;
 
@@ -7,10 +7,10 @@ namespace JigLibX.Collision
     public class CollisionInfo
     {
         public Vector3 DirToBody0;
-        public CollisionSkinInfo SkinInfo;
+        public CollDetectInfo SkinInfo;
     }
 
-    public class CollisionSkinInfo
+    public struct CollDetectInfo
     {
         public CollisionSkin Skin1;
     }
